@@ -1,0 +1,37 @@
+using System.Diagnostics;
+using System.Windows;
+using CommonResources = DalveTro.Common.Properties.Resources;
+using Resources = DalveTro.Resources.Properties.Resources;
+
+
+namespace DalveTro.Modules.Views
+{
+	/// <summary>
+	/// Interaction logic for AboutView.xaml
+	/// </summary>
+	public partial class AboutView
+	{
+		public AboutView()
+		{
+			InitializeComponent();
+		}
+
+		private void TermsOfUse_OnClick(object sender, RoutedEventArgs eventArgs)
+		{
+			// UriBuilder turns the resource link into an absolute URI, assuming http if it has no
+			// scheme. Process.Start opens it in the default handler.
+			Process.Start(new System.UriBuilder(Resources.TermsOfUseLink).Uri.ToString());
+		}
+
+		private void PrivacyLink_OnClick(object sender, RoutedEventArgs eventArgs)
+		{
+			Process.Start(new System.UriBuilder(Resources.PrivacyLink).Uri.ToString());
+		}
+
+		private void Feedback_OnClick(object sender, RoutedEventArgs routedEventArgs)
+		{
+			// Opens the default mail client with the shared mailto format and an empty body.
+			Process.Start(string.Format(CommonResources.MailtoFormat, Resources.FeedbackLink, Resources.FeedbackSubjectNeutral, string.Empty));
+		}
+	}
+}
