@@ -2,8 +2,8 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
-using DalveTro.Common.Azure.DalveTroCloudApp;
+using Unity;
+using static DalveTro.Common.Azure.DalveTroCloudApp;
 using DalveTro.Common.Events.Account;
 using DalveTro.Common.Properties;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Azure;
 using DalveTro.Common.Types;
 using DalveTro.Common.Types.ClipboardTypes;

@@ -9,8 +9,8 @@ using System.Timers;
 using System.Windows.Media.Imaging;
 using Microsoft.Practices.ObjectBuilder2;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
-using DalveTro.Common.Types.Cache;
+using Unity;
+using static DalveTro.Common.Types.Cache;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using DalveTro.Common.Util;
 

@@ -1,7 +1,7 @@
 using System.Windows.Media.Imaging;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
-using DalveTro.Common.Types.Cache;
+using Unity;
+using static DalveTro.Common.Types.Cache;
 using System.IO;
 using System.Threading.Tasks;
 namespace DalveTro.Common.Services

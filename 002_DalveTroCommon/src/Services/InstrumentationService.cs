@@ -2,7 +2,7 @@ namespace DalveTro.Common.Services
 {
     using Azure;
     using Microsoft.Practices.Prism.Modularity;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using DalveTro.Common.Types.Instrumentation;
     using DalveTro.Common.Util;
     using System;

@@ -1,8 +1,8 @@
 namespace DalveTro.Common.Services
 {
     using Microsoft.Practices.Prism.Modularity;
-    using Microsoft.Practices.Unity;
-    using DalveTro.Common.Types.Cache;
+    using Unity;
+    using static DalveTro.Common.Types.Cache;
     using DalveTro.Common.Util;
     using System;
     using System.Collections.Concurrent;

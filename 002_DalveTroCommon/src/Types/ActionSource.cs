@@ -28,6 +28,11 @@ namespace DalveTro.Common.Types
         /// <summary>
         /// An action done from mini mode.
         /// </summary>
-        MiniMode
+        MiniMode,
+
+        /// <summary>
+        /// An action started from outside the feed, such as a notification.
+        /// </summary>
+        CustomAction
     }
 }

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Azure;
 using DalveTro.Common.Events;
 using DalveTro.Common.Events.UI;
@@ -17,6 +17,7 @@ using DalveTro.Resources.Properties;
 
 namespace DalveTro.Common.Types
 {
+    using Resources = DalveTro.Resources.Properties.Resources;
     /// <summary>
     /// Builds clipboard items from three sources: the live clipboard, results received from the
     /// cloud service, and existing items being re-created as their concrete type. Every item is

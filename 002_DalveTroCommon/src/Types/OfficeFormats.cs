@@ -3,6 +3,7 @@ using DalveTro.Resources.Properties;
 
 namespace DalveTro.Common.Types
 {
+    using Resources = DalveTro.Resources.Properties.Resources;
     /// <summary>
     /// The registered clipboard format names that the app recognises as Office content. These must
     /// match exactly the strings the Office programs register.

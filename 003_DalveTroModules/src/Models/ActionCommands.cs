@@ -1,6 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events.Clipboard;
 using DalveTro.Common.Services;
 using DalveTro.Common.Types;

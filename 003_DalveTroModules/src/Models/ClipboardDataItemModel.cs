@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DalveTro.Modules.Models
 {

@@ -17,7 +17,8 @@ using DalveTro.Common.Util;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.ServiceBus;
 using Microsoft.ServiceBus.Messaging;
 

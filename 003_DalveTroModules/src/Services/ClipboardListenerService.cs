@@ -2,7 +2,7 @@ using System;
 using System.Windows.Interop;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events.Clipboard;
 using DalveTro.Common.Types;
 using DalveTro.Common.Types.ClipboardTypes;

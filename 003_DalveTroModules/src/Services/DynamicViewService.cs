@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Util;
 
 namespace DalveTro.Modules.Services

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events;
 using DalveTro.Common.Types;
 using DalveTro.Common.Util;

@@ -1,7 +1,7 @@
 using System.Net.NetworkInformation;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events.Network;
 
 namespace DalveTro.Modules.Services

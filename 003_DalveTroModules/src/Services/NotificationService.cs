@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.UnityExtensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events;
 using DalveTro.Common.Services;
 using DalveTro.Common.Types;

@@ -3,7 +3,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Hardcodet.Wpf.TaskbarNotification;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Resources;
 
 namespace DalveTro.Modules.Services

@@ -10,7 +10,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Config;
 using DalveTro.Common.Util;
 using DalveTro.Resources.Properties;

@@ -1,5 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Modules.Services;
 using DalveTro.Modules.Views;
 using DalveTro.Resources.Properties;

@@ -8,7 +8,7 @@ using DalveTro.Common.Util;
 using DalveTro.Modules.Models;
 using DalveTro.Modules.Services;
 using Microsoft.Practices.Prism.Mvvm;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Resources.Properties;
 
 namespace DalveTro.Modules.ViewModels

@@ -1,7 +1,7 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Services;
 using DalveTro.Common.Types.Instrumentation;
 using DalveTro.Modules.Services;

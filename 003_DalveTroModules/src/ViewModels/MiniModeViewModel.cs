@@ -15,7 +15,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Events.Clipboard;
 using DalveTro.Common.Events.UI;
 using DalveTro.Common.Services;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Azure;
 using DalveTro.Common.Events.Account;
 using DalveTro.Common.Services;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common.Services;
 using DalveTro.Common.Util;
 using DalveTro.Resources.Properties;

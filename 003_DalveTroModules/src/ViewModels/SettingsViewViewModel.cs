@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using DalveTro.Modules.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace DalveTro.Modules.ViewModels
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
 using Hardcodet.Wpf.TaskbarNotification.Interop;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common;
 using DalveTro.Common.Properties;
 using DalveTro.Common.Services;

@@ -8,7 +8,7 @@ using DalveTro.Shell.ViewModels;
 using DalveTro.Common.Properties;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using DalveTro.Common;
 using DalveTro.Common.Events.Account;
 using DalveTro.Common.Services;

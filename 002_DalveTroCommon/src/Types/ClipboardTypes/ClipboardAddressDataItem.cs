@@ -4,9 +4,8 @@ using System.Globalization;
 using System.Net;
 using Microsoft.Maps.MapControl.WPF;
 using DalveTro.Common.Azure;
-using DalveTro.Common.Instrumentation;
+using DalveTro.Common.Types.Instrumentation;
 using DalveTro.Common.Properties;
-using DalveTro.Common.ObjectModel;
 using DalveTro.Common.Util;
 using System.Xml;
 

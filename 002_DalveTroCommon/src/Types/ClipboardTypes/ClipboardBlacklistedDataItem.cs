@@ -27,17 +27,17 @@ namespace DalveTro.Common.Types.ClipboardTypes
             return string.Empty;
         }
 
-        public override void Email(Instrumentation.ActionSource actionSource)
+        public override void Email(ActionSource actionSource)
         {
             throw new System.NotSupportedException();
         }
 
-        public override void Open(Instrumentation.ActionSource actionSource)
+        public override void Open(ActionSource actionSource)
         {
             throw new System.NotSupportedException();
         }
 
-        public override void Save(Instrumentation.ActionSource actionSource)
+        public override void Save(ActionSource actionSource)
         {
             throw new System.NotSupportedException();
         }

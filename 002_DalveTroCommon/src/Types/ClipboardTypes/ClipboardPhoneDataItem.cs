@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using DalveTro.Common.Azure;
-using DalveTro.Common.Instrumentation;
+using DalveTro.Common.Types.Instrumentation;
 
 namespace DalveTro.Common.Types.ClipboardTypes
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using DalveTro.Common.Azure;
-using DalveTro.Common.Instrumentation;
+using DalveTro.Common.Types.Instrumentation;
 using DalveTro.Common.Util;
 
 namespace DalveTro.Common.Types.ClipboardTypes
