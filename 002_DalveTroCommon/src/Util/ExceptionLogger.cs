@@ -9,6 +9,9 @@ namespace DalveTro.Common.Util
     {
         public static void Write(string message, Exception exception)
         {
+            // The exception is only formatted when the log is written.
+            if (!TraceLogger.Enabled)
+                return;
             TraceLogger.Write(message + (exception != null ? Environment.NewLine + exception : string.Empty), false);
         }
     }
