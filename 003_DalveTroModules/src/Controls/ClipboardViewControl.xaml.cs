@@ -1,4 +1,5 @@
 using System;
+using ImageMetadata = DalveTro.Common.Azure.ImageMetadata;
 using System.Linq;
 using System.Reflection;
 using System.Windows;

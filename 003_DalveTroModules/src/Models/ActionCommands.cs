@@ -98,9 +98,9 @@ namespace DalveTro.Modules.Models {
             var dataItem = commandData.DataItem as ClipboardDataItem;
 
             if (dataItem == null) {
-                // throwException is false, so a null item ends the command quietly and does not
+                // A null item ends the command quietly and does not
                 // fault the UI binding.
-                TraceLogger.Write("DeleteCommand received but data item was null", throwException: false);
+                TraceLogger.Write("DeleteCommand received but data item was null", logFullStackTrace: false);
                 return;
             }
 
@@ -119,7 +119,7 @@ namespace DalveTro.Modules.Models {
             var dataItem = commandData.DataItem as ClipboardDataItem;
 
             if (dataItem == null) {
-                TraceLogger.Write("PinCommand received but data item was null", throwException: false);
+                TraceLogger.Write("PinCommand received but data item was null", logFullStackTrace: false);
                 return;
             }
 
@@ -135,7 +135,7 @@ namespace DalveTro.Modules.Models {
             var dataItem = commandData.DataItem as ClipboardDataItem;
 
             if (dataItem == null) {
-                TraceLogger.Write("UnpinCommand received but data item was null", throwException: false);
+                TraceLogger.Write("UnpinCommand received but data item was null", logFullStackTrace: false);
                 return;
             }
 
@@ -152,7 +152,7 @@ namespace DalveTro.Modules.Models {
             var dataItem = commandData.DataItem as ClipboardDataItem;
 
             if (dataItem == null) {
-                TraceLogger.Write("CopyCommand received but data item was null", throwException: false);
+                TraceLogger.Write("CopyCommand received but data item was null", logFullStackTrace: false);
                 return;
             }
 

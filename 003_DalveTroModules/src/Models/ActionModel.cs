@@ -5,6 +5,7 @@ using DalveTro.Common.Types;
 using DalveTro.Resources.Properties;
 
 namespace DalveTro.Modules.Models {
+    using Resources = DalveTro.Resources.Properties.Resources;
     /// <summary>
     /// Describes all available actions for an item
     /// </summary>
@@ -155,7 +156,7 @@ namespace DalveTro.Modules.Models {
         private void BuildSharedActions() {
             SharedActions = new Dictionary<DalveTroContentType, List<ActionData>> {
                 { 
-                    DalveTroContentType.Html, new List<ActionData> {
+                    DalveTroContentType.Text, new List<ActionData> {
                         CopyAction, PinAction, UnpinAction, DeleteAction, EmailAction, OpenAction
                     }
                 },
@@ -165,12 +166,12 @@ namespace DalveTro.Modules.Models {
                     }
                 },
                 {
-                    DalveTroContentType.PhoneNumber, new List<ActionData> {
+                    DalveTroContentType.Phone, new List<ActionData> {
                         CopyAction, PinAction, UnpinAction, DeleteAction, EmailAction, CallAction
                     }
                 },
                 {
-                    DalveTroContentType.Location, new List<ActionData> {
+                    DalveTroContentType.Address, new List<ActionData> {
                         CopyAction, PinAction, UnpinAction, DeleteAction, EmailAction, DirectionsAction
                     }
                 },

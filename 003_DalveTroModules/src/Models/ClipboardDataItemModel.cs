@@ -236,7 +236,7 @@ namespace DalveTro.Modules.Models
           {
             ContentId = item.ItemId,
             Message = isLocalDevice ? Resources.AvailableOnPairedDevices : Resources.FromAPairedDevice,
-            NotificationType = NotificationType.NewItem,
+            NotificationType = NotificationType.IncomingContent,
             ShowPinCommand = true,
             Title = string.Format(Resources.Copied, item.GetTypeLabel()),
             ClickAction = () =>
@@ -406,7 +406,7 @@ namespace DalveTro.Modules.Models
           {
             ContentId = dataItem.ItemId,
             Message = string.Empty,
-            NotificationType = NotificationType.Pinned,
+            NotificationType = NotificationType.ItemPinned,
             ShowPinCommand = false,
             Title = string.Format(Resources.ItemPinned, dataItem.ContentType),
             ClickAction = () =>
@@ -444,7 +444,7 @@ namespace DalveTro.Modules.Models
           {
             ContentId = dataItem.ItemId,
             Message = string.Empty,
-            NotificationType = NotificationType.UnPinned,
+            NotificationType = NotificationType.ItemUnpinned,
             ShowPinCommand = false,
             Title = string.Format(Resources.ItemUnpinned, dataItem.ContentType),
             ClickAction = () =>

@@ -100,7 +100,7 @@ namespace DalveTro.Modules.Services
         {
             switch (dataItem.ContentType)
             {
-                case DalveTroContentType.RichTextWindowsImage:
+                case DalveTroContentType.Image:
                     await UploadImageItem(dataItem);
                     break;
 

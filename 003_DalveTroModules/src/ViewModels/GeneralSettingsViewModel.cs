@@ -13,6 +13,7 @@ using DalveTro.Resources.Properties;
 
 namespace DalveTro.Modules.ViewModels
 {
+    using Resources = DalveTro.Resources.Properties.Resources;
     /// <summary>
     /// Settings page for version display, update checks, feedback mail and the legal links; each
     /// user action is logged after it runs.

@@ -22,10 +22,10 @@ using DalveTro.Modules.ViewModels.Filters;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
 using CommonResources = DalveTro.Common.Properties.Resources;
-using Resources = DalveTro.Resources.Properties.Resources;
 
 namespace DalveTro.Modules.ViewModels
 {
+	using Resources = DalveTro.Resources.Properties.Resources;
 	/// <summary>
 	/// Navigation pane view model. It owns the type and source filters that decide which items the
 	/// shared tile feed shows, and it logs every filter change and pane action.

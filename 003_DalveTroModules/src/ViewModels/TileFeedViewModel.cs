@@ -137,7 +137,7 @@ namespace DalveTro.Modules.ViewModels
             _commands.CopyCommand.Execute(new ActionCommandData
             {
                 DataItem = DalveTroDataItems.CurrentItem as ClipboardDataItem,
-                ActionSource = ActionSource.Details,
+                ActionSource = ActionSource.DetailsView,
             });
         }
 
@@ -151,7 +151,7 @@ namespace DalveTro.Modules.ViewModels
             _commands.DeleteCommand.Execute(new ActionCommandData
             {
                 DataItem = DalveTroDataItems.CurrentItem as ClipboardDataItem,
-                ActionSource = ActionSource.Details,
+                ActionSource = ActionSource.DetailsView,
             });
         }
 

@@ -20,18 +20,18 @@ namespace DalveTro.Modules.Views
 		{
 			// UriBuilder turns the resource link into an absolute URI, assuming http if it has no
 			// scheme. Process.Start opens it in the default handler.
-			Process.Start(new System.UriBuilder(Resources.TermsOfUseLink).Uri.ToString());
+			Process.Start(new System.UriBuilder(DalveTro.Resources.Properties.Resources.TermsOfUseLink).Uri.ToString());
 		}
 
 		private void PrivacyLink_OnClick(object sender, RoutedEventArgs eventArgs)
 		{
-			Process.Start(new System.UriBuilder(Resources.PrivacyLink).Uri.ToString());
+			Process.Start(new System.UriBuilder(DalveTro.Resources.Properties.Resources.PrivacyLink).Uri.ToString());
 		}
 
 		private void Feedback_OnClick(object sender, RoutedEventArgs routedEventArgs)
 		{
-			// Opens the default mail client with the shared mailto format and an empty body.
-			Process.Start(string.Format(CommonResources.MailtoFormat, Resources.FeedbackLink, Resources.FeedbackSubjectNeutral, string.Empty));
+			// Opens the default mail client with the shared mailto format; the error lines of its body stay empty.
+			Process.Start(string.Format(CommonResources.MailtoFormat, DalveTro.Resources.Properties.Resources.FeedbackLink, DalveTro.Resources.Properties.Resources.FeedbackSubjectNeutral, string.Empty, string.Empty));
 		}
 	}
 }

@@ -249,7 +249,7 @@ namespace DalveTro.Modules.Views
         {
             // With tray minimizing on, the window is hidden and reached through the tray;
             // otherwise it stays on the taskbar as a minimized window.
-            if (Settings.Default.MinimizeToSystemTray)
+            if (Common.Properties.Settings.Default.MinimizeToSystemTray)
             {
                 Visibility = Visibility.Hidden;
             }

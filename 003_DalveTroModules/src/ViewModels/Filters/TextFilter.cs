@@ -43,7 +43,7 @@ namespace DalveTro.Modules.ViewModels.Filters
         }
         public bool FilterDataItem(ClipboardDataItem dataItem, string subFilter = null)
         {
-            return dataItem.ContentType == DalveTroContentType.PlainText ||
+            return dataItem.ContentType == DalveTroContentType.Text ||
                     dataItem.ContentType == DalveTroContentType.WebLink;
         }
 

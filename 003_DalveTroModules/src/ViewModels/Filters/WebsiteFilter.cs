@@ -41,7 +41,7 @@ namespace DalveTro.Modules.ViewModels.Filters
         /// <returns>return true if the item should be displayed to the user, false if not.</returns>
         public bool FilterDataItem(ClipboardDataItem dataItem, string subFilter = null)
         {
-            return dataItem.ContentType == DalveTroContentType.Website;
+            return dataItem.ContentType == DalveTroContentType.Url;
         }
 
         public System.Windows.Media.Color DisplayColor

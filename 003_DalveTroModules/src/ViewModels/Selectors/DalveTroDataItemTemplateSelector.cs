@@ -28,7 +28,7 @@ namespace DalveTro.Modules.ViewModels.Selectors
                     {
                         return containerAsFrameworkElement.FindResource("ImageTileTemplate") as DataTemplate;
                     }
-                case DalveTroContentType.PhoneNumber:
+                case DalveTroContentType.Phone:
                     {
                         return containerAsFrameworkElement.FindResource("PhoneTileTemplate") as DataTemplate;
                     }
@@ -36,7 +36,7 @@ namespace DalveTro.Modules.ViewModels.Selectors
                     {
                         return containerAsFrameworkElement.FindResource("AddressTileTemplate") as DataTemplate;
                     }
-                case DalveTroContentType.Website:
+                case DalveTroContentType.Url:
                     {
                         return containerAsFrameworkElement.FindResource("UrlTileTemplate") as DataTemplate;
                     }

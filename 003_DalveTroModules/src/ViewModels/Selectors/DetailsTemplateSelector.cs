@@ -36,12 +36,12 @@ namespace DalveTro.Modules.ViewModels.Selectors
                         return containerAsFrameworkElement.FindResource("AddressTemplate") as DataTemplate;
                     }
 
-                case DalveTroContentType.Website:
+                case DalveTroContentType.Url:
                     {
                         return containerAsFrameworkElement.FindResource("UrlTemplate") as DataTemplate;
                     }
 
-                case DalveTroContentType.PhoneNumber:
+                case DalveTroContentType.Phone:
                     {
                         return containerAsFrameworkElement.FindResource("PhoneTemplate") as DataTemplate;
                     }

@@ -24,7 +24,7 @@ namespace DalveTro.Modules.ViewModels.Selectors
                     {
                         return frameworkElement.FindResource("MiniImageTileTemplate") as DataTemplate;
                     }
-                case DalveTroContentType.PhoneNumber:
+                case DalveTroContentType.Phone:
                     {
                         return frameworkElement.FindResource("MiniPhoneTileTemplate") as DataTemplate;
                     }
@@ -32,7 +32,7 @@ namespace DalveTro.Modules.ViewModels.Selectors
                     {
                         return frameworkElement.FindResource("MiniAddressTileTemplate") as DataTemplate;
                     }
-                case DalveTroContentType.Website:
+                case DalveTroContentType.Url:
                     {
                         return frameworkElement.FindResource("MiniUrlTileTemplate") as DataTemplate;
                     }

@@ -14,5 +14,13 @@ namespace DalveTro.Modules.Views.Settings
             // Bindings in the XAML resolve against this injected view model.
             DataContext = viewModel;
         }
+
+        /// <summary>
+        /// The country code or number changed, so the view model checks the number again.
+        /// </summary>
+        private void PhoneNumber_OnTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+        {
+            ((PairDeviceSettingsViewModel)DataContext).PhoneNumberChangedCommand.Execute();
+        }
     }
 }

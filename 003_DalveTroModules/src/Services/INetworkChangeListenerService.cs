@@ -1,0 +1,9 @@
+namespace DalveTro.Modules.Services
+{
+    /// <summary>
+    /// Announces when the network comes and goes.
+    /// </summary>
+    public interface INetworkChangeListenerService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalveTro.Modules.Services
+{
+    /// <summary>
+    /// Shows toast notifications.
+    /// </summary>
+    public interface INotificationService
+    {
+    }
+}
