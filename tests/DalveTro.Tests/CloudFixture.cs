@@ -26,6 +26,8 @@ namespace DalveTro.Tests
             Server = new CloudServer(FreePort());
             Server.Start();
             Settings.Default["AzureMobileServiceUrl"] = Server.BaseUrl;
+            Settings.Default["PushNotificationConnectionString"] = "Endpoint=sb://" + Server.BaseUrl.Substring(7) + ";SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=local";
+            Settings.Default.NotificationId = string.Empty;
             Settings.Default.UseDevEndpoint = false;
             Settings.Default.DeviceId = Guid.NewGuid().ToString();
             Settings.Default.DeviceName = "Desk";
