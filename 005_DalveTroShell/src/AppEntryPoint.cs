@@ -17,6 +17,7 @@ using DalveTro.Shell.Properties;
 
 namespace DalveTro.Shell
 {
+    using Resources = DalveTro.Shell.Properties.Resources;
     class AppEntryPoint : WindowsFormsApplicationBase
     {
         private App _wpfApp;

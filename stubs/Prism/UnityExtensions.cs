@@ -16,16 +16,16 @@ namespace Microsoft.Practices.Prism.UnityExtensions
 
         public IUnityContainer Container { get; protected set; }
 
-        protected IModuleCatalog ModuleCatalog { get; set; }
+        private IModuleCatalog _moduleCatalog;
 
         protected DependencyObject Shell { get; set; }
 
         public void Run()
         {
-            ModuleCatalog = CreateModuleCatalog();
+            _moduleCatalog = CreateModuleCatalog();
             Container = new UnityContainer();
             CurrentContainer = Container;
-            Container.RegisterInstance(ModuleCatalog);
+            Container.RegisterInstance(_moduleCatalog);
             Container.RegisterInstance<IEventAggregator>(new EventAggregator());
             var regionManager = new RegionManager();
             regionManager.SetAsCurrent();
@@ -51,7 +51,7 @@ namespace Microsoft.Practices.Prism.UnityExtensions
         /// <summary>Resolves each module of the catalog through the container, in catalog order, and initializes it.</summary>
         protected virtual void InitializeModules()
         {
-            foreach (var info in ModuleCatalog.Modules.ToList())
+            foreach (var info in _moduleCatalog.Modules.ToList())
             {
                 var type = Type.GetType(info.ModuleType, true);
                 var module = (IModule)Container.Resolve(type);
