@@ -44,7 +44,7 @@ namespace DalveTroSetupUI
       protected override void Run()
       {
          // Restart if we're running on a server but not as an administrator
-         if ( DalveTroUpdaterLib.SystemUtils.IsServer() && !DalveTroUpdaterLib.SystemUtils.IsElevated() )
+         if ( DalveTro.Common.Util.SystemUtils.IsServer() && !DalveTro.Common.Util.SystemUtils.IsElevated() )
          {
             // An elevated copy of this executable is launched and this instance quits with code 0,
             // so the unelevated run does no work.

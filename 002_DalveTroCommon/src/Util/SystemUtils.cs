@@ -32,6 +32,15 @@ namespace DalveTro.Common.Util
         }
 
         /// <summary>
+        /// Determines whether this process runs with administrator rights.
+        /// </summary>
+        public static bool IsElevated()
+        {
+            using (var identity = WindowsIdentity.GetCurrent())
+                return new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        /// <summary>
         /// Gets the current Windows user login name.
         /// </summary>
         /// <returns></returns>

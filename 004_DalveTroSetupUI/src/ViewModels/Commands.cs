@@ -26,6 +26,11 @@ namespace DalveTroSetupUI.ViewModels
         public static RoutedCommand ApplicationInstallCancelledCommand { get; private set; }
 
         /// <summary>
+        /// User wants to close the setup window
+        /// </summary>
+        public static RoutedCommand CloseWindowCommand { get; private set; }
+
+        /// <summary>
         /// Installation has completed
         /// </summary>
         public static RoutedCommand ApplicationInstallCompleteCommand { get; private set; }
@@ -89,6 +94,7 @@ namespace DalveTroSetupUI.ViewModels
             ApplicationUninstallCommand = new RoutedCommand();
             ApplicationInstallCompleteCommand = new RoutedCommand();
             ApplicationInstallCancelledCommand = new RoutedCommand();
+            CloseWindowCommand = new RoutedCommand();
             ApplicationUninstallCompleteCommand = new RoutedCommand();
             CheckForUpdateCommand = new RoutedCommand();
             UpdateCommand = new RoutedCommand();

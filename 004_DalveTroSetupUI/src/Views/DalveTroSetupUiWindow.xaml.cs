@@ -225,10 +225,10 @@ namespace DalveTroSetupUI.Views
         {
             try
             {
-                var updater = new DalveTroUpdaterLib.Updater()
+                // The production endpoint is used: the setup never turns on the dev endpoint setting.
+                var updater = new DalveTro.Modules.Services.UpdaterService()
                 {
-                    InstalledVersion = DalveTroSetupUiApp.Model.InstalledDalveTroVersion,
-                    EnableDevEndpoint = false
+                    InstalledVersion = DalveTroSetupUiApp.Model.InstalledDalveTroVersion
                 };
                 return await updater.CheckForUpdate();
             }
@@ -244,6 +244,49 @@ namespace DalveTroSetupUI.Views
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="System.Windows.Input.ExecutedRoutedEventArgs"/> instance containing the event data.</param>
+        /// <summary>
+        /// The landing page's update tile asks, once loaded, whether an update exists, and shows the answer.
+        /// </summary>
+        private async void OnCheckForUpdateCommand(object sender, ExecutedRoutedEventArgs e)
+        {
+            var tile = e.Parameter as InstalledViewMenuModel;
+            var hasUpdate = await CheckForUpdate();
+            if (tile == null)
+            {
+                return;
+            }
+            tile.ShowBusyIndicator = false;
+            tile.Text = hasUpdate ? Properties.Resources.Update : Properties.Resources.NoUpdate;
+            tile.SubText = hasUpdate ? Properties.Resources.AlreadyInstalledUpgradeAvailable : Properties.Resources.AlreadyInstalledUpgradeNotAvailable;
+        }
+
+        /// <summary>
+        /// The update tile downloads the update and starts it, which closes this setup.
+        /// </summary>
+        private async void OnUpdateCommand(object sender, ExecutedRoutedEventArgs e)
+        {
+            var tile = e.Parameter as InstalledViewMenuModel;
+            if (tile == null || tile.ShowBusyIndicator)
+            {
+                return;
+            }
+            var updater = new DalveTro.Modules.Services.UpdaterService()
+            {
+                InstalledVersion = DalveTroSetupUiApp.Model.InstalledDalveTroVersion
+            };
+            if (!await updater.CheckForUpdate())
+            {
+                tile.Text = Properties.Resources.NoUpdate;
+                return;
+            }
+            tile.ShowBusyIndicator = true;
+            tile.Text = Properties.Resources.Updating;
+            var downloaded = await updater.DownloadUpdate();
+            tile.ShowBusyIndicator = false;
+            tile.Text = !downloaded ? Properties.Resources.UpdateDownloadFailed
+                : updater.InstallUpdate() ? Properties.Resources.UpdateSuccessful : Properties.Resources.UpdateFailed;
+        }
+
         private void OnCloseWindowCommand(object sender, ExecutedRoutedEventArgs e)
         {
             _viewModel.CloseWindowCommand.Execute(null);
