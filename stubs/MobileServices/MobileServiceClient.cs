@@ -56,7 +56,7 @@ namespace Microsoft.WindowsAzure.MobileServices
                 var text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode)
                     throw new MobileServiceInvalidOperationException(
-                        string.IsNullOrEmpty(text) ? "The request could not be completed. (" + response.ReasonPhrase + ")" : text, request, response);
+                        string.IsNullOrEmpty(text) ? "The request could not be completed. (" + response.ReasonPhrase + ")" : text);
                 return string.IsNullOrWhiteSpace(text) ? default(U) : JsonConvert.DeserializeObject<U>(text, SerializerSettings);
             }
         }
@@ -101,15 +101,9 @@ namespace Microsoft.WindowsAzure.MobileServices
 
     public class MobileServiceInvalidOperationException : InvalidOperationException
     {
-        public MobileServiceInvalidOperationException(string message, HttpRequestMessage request, HttpResponseMessage response)
+        public MobileServiceInvalidOperationException(string message)
             : base(message)
         {
-            Request = request;
-            Response = response;
         }
-
-        public HttpRequestMessage Request { get; private set; }
-
-        public HttpResponseMessage Response { get; private set; }
     }
 }

@@ -96,11 +96,6 @@ namespace Microsoft.Practices.Prism.Commands
         {
             return Execute(null);
         }
-
-        public bool CanExecute()
-        {
-            return CanExecute(null);
-        }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
@@ -118,11 +113,6 @@ namespace Microsoft.Practices.Prism.Commands
         public Task Execute(T parameter)
         {
             return base.Execute(parameter);
-        }
-
-        public bool CanExecute(T parameter)
-        {
-            return base.CanExecute(parameter);
         }
 
         private static T Cast(object parameter)

@@ -66,12 +66,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
             return subscription.Token;
         }
 
-        public void Unsubscribe(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-                _subscriptions.RemoveAll(s => s.Token == token);
-        }
-
         public void Publish(TPayload payload)
         {
             List<Subscription> subscriptions;
