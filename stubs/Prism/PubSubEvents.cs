@@ -46,7 +46,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
 
     public abstract class EventBase
     {
-        public SynchronizationContext SynchronizationContext { get; set; }
+        internal SynchronizationContext SynchronizationContext { get; set; }
     }
 
     public class PubSubEvent<TPayload> : EventBase

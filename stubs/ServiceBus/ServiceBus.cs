@@ -207,16 +207,15 @@ namespace Microsoft.ServiceBus.Messaging
         private readonly BrokerConnection _broker;
         private readonly CancellationTokenSource _closed = new CancellationTokenSource();
 
+        private readonly string _topicPath;
+        private readonly string _name;
+
         private SubscriptionClient(BrokerConnection broker, string topicPath, string name)
         {
             _broker = broker;
-            TopicPath = topicPath;
-            Name = name;
+            _topicPath = topicPath;
+            _name = name;
         }
-
-        public string TopicPath { get; private set; }
-
-        public string Name { get; private set; }
 
         public static SubscriptionClient CreateFromConnectionString(string connectionString, string topicPath, string name)
         {
@@ -232,7 +231,7 @@ namespace Microsoft.ServiceBus.Messaging
                     BrokeredMessage message;
                     try
                     {
-                        message = await _broker.ReceiveAsync(TopicPath, Name, ReceiveTimeout).ConfigureAwait(false);
+                        message = await _broker.ReceiveAsync(_topicPath, _name, ReceiveTimeout).ConfigureAwait(false);
                     }
                     catch (Exception e)
                     {
