@@ -9,13 +9,7 @@ namespace Microsoft.Maps.MapControl.WPF
     {
         public Location(double latitude, double longitude)
         {
-            Latitude = latitude;
-            Longitude = longitude;
         }
-
-        public double Latitude { get; set; }
-
-        public double Longitude { get; set; }
     }
 
     public abstract class CredentialsProvider
@@ -26,10 +20,7 @@ namespace Microsoft.Maps.MapControl.WPF
     {
         public ApplicationIdCredentialsProvider(string applicationId)
         {
-            ApplicationId = applicationId;
         }
-
-        public string ApplicationId { get; set; }
     }
 
     public class Map : Grid

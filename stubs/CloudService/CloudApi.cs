@@ -1,6 +1,6 @@
-// The routes of the cloud stand-in under /api/ (shared/CLOUD_API.md §2): accounts, devices and their tokens,
+// The routes of the cloud stand-in under /api/ that the client calls: accounts, devices and their tokens,
 // clips with the server's classification of text, pins, SMS and usage logs, and the batch route. Each change is
-// published to the account's topic (§4).
+// published to the account's topic of the broker, as the push notifications the client reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Stand-in for DalveTro's cloud service, which is not in this repository. It keeps all state in memory and
 // answers, on http://127.0.0.1:PORT/:
-//   api/...     the routes of the service that the client calls (shared/CLOUD_API.md §2), in CloudApi;
+//   api/...     the routes of the service that the client calls (accounts, devices, clips, pins, SMS, logs), in CloudApi;
 //   broker/...  topics, subscriptions and messages for the Service Bus stand-in (stubs/ServiceBus), in Broker.
 // Blobs are held by Azurite (npm package azurite) at 127.0.0.1:10000; the ticket route hands out write SAS for it.
 // Start: mono CloudService.exe PORT

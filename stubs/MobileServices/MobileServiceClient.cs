@@ -14,13 +14,11 @@ namespace Microsoft.WindowsAzure.MobileServices
     public class MobileServiceClient
     {
         private readonly string _applicationUrl;
-        private readonly string _applicationKey;
         private readonly HttpMessageHandler[] _handlers;
 
         public MobileServiceClient(string applicationUrl, string applicationKey, params HttpMessageHandler[] handlers)
         {
             _applicationUrl = applicationUrl.TrimEnd('/') + "/";
-            _applicationKey = applicationKey;
             _handlers = (handlers ?? new HttpMessageHandler[0]).Where(h => h != null).ToArray();
             SerializerSettings = new MobileServiceJsonSerializerSettings();
         }
@@ -44,8 +42,6 @@ namespace Microsoft.WindowsAzure.MobileServices
                 uri += "?" + string.Join("&", parameters.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty)));
 
             var request = new HttpRequestMessage(method ?? HttpMethod.Post, uri);
-            request.Headers.Add("X-ZUMO-APPLICATION", _applicationKey);
-            request.Headers.Add("X-ZUMO-VERSION", "ZUMO/1.0 (lang=Managed; os=Windows)");
             request.Headers.Accept.ParseAdd("application/json");
             if (content != null)
                 request.Content = new StringContent(content, Encoding.UTF8, "application/json");

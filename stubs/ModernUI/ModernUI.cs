@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://firstfloorsoftware.com/ModernUI", "FirstFloor.ModernUI.Windows.Controls")]
-[assembly: XmlnsPrefix("http://firstfloorsoftware.com/ModernUI", "mui")]
 
 namespace FirstFloor.ModernUI.Presentation
 {

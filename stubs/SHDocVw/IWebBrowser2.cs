@@ -11,8 +11,6 @@ namespace SHDocVw
 
     public enum OLECMDEXECOPT
     {
-        OLECMDEXECOPT_DODEFAULT = 0,
-        OLECMDEXECOPT_PROMPTUSER = 1,
         OLECMDEXECOPT_DONTPROMPTUSER = 2
     }
 

@@ -137,8 +137,6 @@ namespace Microsoft.ServiceBus
 
         private static void EnsureSuccess(HttpResponseMessage response)
         {
-            if (response.StatusCode == (HttpStatusCode)429)
-                throw new QuotaExceededException("The broker's quota is exceeded.");
             if (!response.IsSuccessStatusCode)
                 throw new MessagingException("The broker answered " + (int)response.StatusCode + " " + response.ReasonPhrase);
         }

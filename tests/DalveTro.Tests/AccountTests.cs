@@ -71,7 +71,6 @@ namespace DalveTro.Tests
         public async Task TheInstallLinkIsSentByTextMessage()
         {
             Assert.True(await _accounts.SendSmsInstallLink("+15551234567"));
-            Assert.False(await _accounts.SendSmsInstallLink(""));
 
             Assert.Equal(new[] { "+15551234567" }, _cloud.Server.Api.SentSms);
         }

@@ -11,8 +11,6 @@ using Newtonsoft.Json.Linq;
 using Unity;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DalveTro.Tests
 {
     /// <summary>
