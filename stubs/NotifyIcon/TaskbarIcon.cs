@@ -1,25 +1,66 @@
-// Plain stand-in for Hardcodet WPF NotifyIcon. The shell's notification-area icon is not rebuilt: the TaskbarIcon
-// keeps its commands, icon, tooltip and menu, and shows custom balloons in a popup at the corner of the work area.
+// Stand-in for Hardcodet WPF NotifyIcon, on the notification-area icon of Windows Forms: the TaskbarIcon shows its
+// icon and tooltip from its creation until the application shuts down, runs its left-click and double-click commands,
+// opens its WPF context menu at the mouse on a right click, and shows custom balloons in a popup at the corner of the
+// work area. Only the members DalveTro uses.
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using Forms = System.Windows.Forms;
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
     public class TaskbarIcon : FrameworkElement
     {
+        private readonly Forms.NotifyIcon _notifyIcon = new Forms.NotifyIcon();
+        private ImageSource _iconSource;
         private Popup _balloon;
         private DispatcherTimer _balloonTimer;
+
+        public TaskbarIcon()
+        {
+            _notifyIcon.MouseClick += (s, e) =>
+            {
+                if (e.Button == Forms.MouseButtons.Left)
+                    Run(LeftClickCommand);
+                else if (e.Button == Forms.MouseButtons.Right)
+                    ShowContextMenu();
+            };
+            _notifyIcon.MouseDoubleClick += (s, e) =>
+            {
+                if (e.Button == Forms.MouseButtons.Left)
+                    Run(DoubleClickCommand);
+            };
+            // Disposed when the application shuts down, so that no dead icon stays in the notification area.
+            Dispatcher.ShutdownStarted += (s, e) => _notifyIcon.Dispose();
+            _notifyIcon.Visible = true;
+        }
 
         public ICommand LeftClickCommand { get; set; }
 
         public ICommand DoubleClickCommand { get; set; }
 
-        public ImageSource IconSource { get; set; }
+        public ImageSource IconSource
+        {
+            get { return _iconSource; }
+            set
+            {
+                _iconSource = value;
+                _notifyIcon.Icon = ToIcon(value as BitmapSource);
+            }
+        }
 
-        public string ToolTipText { get; set; }
+        public string ToolTipText
+        {
+            get { return _notifyIcon.Text; }
+            set { _notifyIcon.Text = value; }
+        }
 
         public void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
         {
@@ -37,7 +78,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
             _balloon.IsOpen = true;
             if (timeout.HasValue)
             {
-                _balloonTimer = new DispatcherTimer { Interval = System.TimeSpan.FromMilliseconds(timeout.Value) };
+                _balloonTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(timeout.Value) };
                 _balloonTimer.Tick += (s, e) => CloseBalloon();
                 _balloonTimer.Start();
             }
@@ -57,6 +98,39 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 _balloon = null;
             }
         }
+
+        private static void Run(ICommand command)
+        {
+            if (command != null && command.CanExecute(null))
+                command.Execute(null);
+        }
+
+        private void ShowContextMenu()
+        {
+            ContextMenu.Placement = PlacementMode.MousePoint;
+            ContextMenu.IsOpen = true;
+            // The menu's window comes to the foreground, so that a click anywhere else closes the menu.
+            var source = PresentationSource.FromVisual(ContextMenu) as HwndSource;
+            if (source != null)
+                SetForegroundWindow(source.Handle);
+        }
+
+        private static System.Drawing.Icon ToIcon(BitmapSource source)
+        {
+            if (source == null)
+                return null;
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(source));
+            using (var stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                using (var bitmap = new System.Drawing.Bitmap(stream))
+                    return System.Drawing.Icon.FromHandle(bitmap.GetHicon());
+            }
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
     }
 }
 
