@@ -10,6 +10,7 @@ using Unity;
 using Unity.Lifetime;
 using DalveTro.Common.Types.Instrumentation;
 using DalveTro.Modules.Services;
+using DalveTro.Modules.ViewModels;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
 using DalveTro.Common.Events.Account;
@@ -124,6 +125,8 @@ namespace DalveTro.Modules
         /// </summary>
         private void SetupMiniMode()
         {
+            // The mini mode window and the view inside it share one view model.
+            UnityContainer.RegisterType<MiniModeViewModel>(new ContainerControlledLifetimeManager());
             RegionManager.RegisterViewWithRegion("MiniModeRegion", typeof(MiniModeView));
             RegionManager.RegisterViewWithRegion("MiniModeHeaderRegion", typeof(MiniModeHeaderView));
 

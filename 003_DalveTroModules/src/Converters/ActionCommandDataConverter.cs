@@ -9,7 +9,7 @@ namespace DalveTro.Modules.Converters
     /// Makes the parameter of an item action: the bound item, and the place the action comes from (the converter
     /// parameter, an ActionSource name).
     /// </summary>
-    public class ActionCommandDataConverter : IValueConverter
+    internal class ActionCommandDataConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -22,7 +22,7 @@ namespace DalveTro.Modules.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            throw new NotSupportedException();
+            throw new NotImplementedException();
         }
     }
 }

@@ -10,7 +10,7 @@ namespace DalveTro.Modules.Converters
     /// Makes the FilterData that picks the empty feed's placeholder: values[0] tells whether a source filter is
     /// active, values[1] is the current type filter.
     /// </summary>
-    public class FilterDataConverter : IMultiValueConverter
+    internal class FilterDataConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
@@ -22,7 +22,7 @@ namespace DalveTro.Modules.Converters
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            throw new NotSupportedException();
+            throw new NotImplementedException();
         }
     }
 }

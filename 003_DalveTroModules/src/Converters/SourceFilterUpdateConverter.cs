@@ -9,7 +9,7 @@ namespace DalveTro.Modules.Converters
     /// <summary>
     /// Makes the SourceFilterUpdate of a source filter's menu entry: values[0] is the chosen value, values[1] the filter.
     /// </summary>
-    public class SourceFilterUpdateConverter : IMultiValueConverter
+    internal class SourceFilterUpdateConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
@@ -18,7 +18,7 @@ namespace DalveTro.Modules.Converters
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            throw new NotSupportedException();
+            throw new NotImplementedException();
         }
     }
 }

@@ -10,8 +10,8 @@ namespace DalveTro.Modules.Converters
    /// </summary>
    class TextTileFontSizeConverter : IValueConverter
    {
-      private const int SmallFont = 14;
-      private const int LargeFont = 30;
+      private const double SmallFont = 14;
+      private const double LargeFont = 30;
       private const int FontSizeCutoff = 30;
 
       public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
