@@ -31,18 +31,13 @@ namespace DalveTroSetupUI
       public static DalveTroSetupUiModel Model { get; private set; }
 
       /// <summary>
-      /// Initializes a new instance of the <see cref="DalveTroSetupUiApp"/> class.
-      /// </summary>
-      public DalveTroSetupUiApp()
-      {
-         EnsureApplicationResources();
-      }
-
-      /// <summary>
       /// Main entry point for the bootstrapper application.
       /// </summary>
       protected override void Run()
       {
+         // The Application belongs to the thread that runs the window, so that its dispatcher is the one that runs below.
+         EnsureApplicationResources();
+
          // Restart if we're running on a server but not as an administrator
          if ( DalveTro.Common.Util.SystemUtils.IsServer() && !DalveTro.Common.Util.SystemUtils.IsElevated() )
          {

@@ -1,11 +1,14 @@
-// Plain stand-in for ModernUI for WPF: a window, a frame that shows the page at its Source, and the two
-// presentation helpers that the setup UI uses.
+// Plain stand-in for ModernUI for WPF: a window, a frame that shows the page at its Source and opens the page's
+// links, and the two presentation helpers that the setup UI uses.
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Navigation;
 
 [assembly: XmlnsDefinition("http://firstfloorsoftware.com/ModernUI", "FirstFloor.ModernUI.Windows.Controls")]
 
@@ -60,9 +63,18 @@ namespace FirstFloor.ModernUI.Windows.Controls
     {
     }
 
-    /// <summary>Shows the XAML page that Source names.</summary>
+    /// <summary>Shows the XAML page that Source names; a link in the page opens in the program the system has for it.</summary>
     public class ModernFrame : ContentControl
     {
+        public ModernFrame()
+        {
+            AddHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler((s, e) =>
+            {
+                Process.Start(e.Uri.AbsoluteUri);
+                e.Handled = true;
+            }));
+        }
+
         public static readonly DependencyProperty SourceProperty =
             DependencyProperty.Register("Source", typeof(Uri), typeof(ModernFrame), new PropertyMetadata(null, OnSourceChanged));
 

@@ -86,6 +86,9 @@ namespace DalveTroSetupUI.Views
             Visibility = Visibility.Visible;
             // Stops the window tracking content size, which the transition view turned on.
             SetValue(SizeToContentProperty, SizeToContent.Manual);
+            // The window takes the install view's size, on the animated and on the direct uninstall path.
+            Width = MaxWidth;
+            Height = MaxHeight;
             if (_installing)
             {
                 InnerContentFrame.Source =
@@ -240,11 +243,6 @@ namespace DalveTroSetupUI.Views
         }
 
         /// <summary>
-        /// Handles the CloseWindowCommand command and closes the installation wizard.
-        /// </summary>
-        /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="System.Windows.Input.ExecutedRoutedEventArgs"/> instance containing the event data.</param>
-        /// <summary>
         /// The landing page's update tile asks, once loaded, whether an update exists, and shows the answer.
         /// </summary>
         private async void OnCheckForUpdateCommand(object sender, ExecutedRoutedEventArgs e)
@@ -287,6 +285,11 @@ namespace DalveTroSetupUI.Views
                 : updater.InstallUpdate() ? Properties.Resources.UpdateSuccessful : Properties.Resources.UpdateFailed;
         }
 
+        /// <summary>
+        /// Handles the CloseWindowCommand command and closes the installation wizard.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The <see cref="System.Windows.Input.ExecutedRoutedEventArgs"/> instance containing the event data.</param>
         private void OnCloseWindowCommand(object sender, ExecutedRoutedEventArgs e)
         {
             _viewModel.CloseWindowCommand.Execute(null);
