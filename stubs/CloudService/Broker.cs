@@ -62,7 +62,7 @@ namespace CloudService
                 var subscriptionExists = subscriptions.TryGetValue(name, out subscription);
 
                 if (parts.Length == 4 && method == "GET")
-                    return subscriptionExists ? Reply.Ok(new JObject { ["Name"] = name }) : Reply.Error(404, "No such subscription");
+                    return subscriptionExists ? Reply.Ok(new JObject { ["Name"] = name, ["DefaultMessageTimeToLive"] = subscription.TimeToLive.TotalSeconds }) : Reply.Error(404, "No such subscription");
                 if (parts.Length == 4 && method == "PUT")
                 {
                     if (!subscriptionExists)

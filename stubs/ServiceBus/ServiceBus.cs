@@ -1,7 +1,7 @@
 // Stand-in for the Azure Service Bus client. It talks HTTP to the broker of the cloud stand-in at the host and
 // port that the connection string's Endpoint names (sb://host:port/ is read as http://host:port/):
 //   GET|PUT  broker/topics/{topic}                         topic exists (200/404) / create
-//   GET|PUT  broker/topics/{topic}/subscriptions/{name}    subscription exists (200/404) / create
+//   GET|PUT  broker/topics/{topic}/subscriptions/{name}    subscription exists (200, with its TTL in seconds; 404) / create
 //   DELETE   broker/topics/{topic}/subscriptions/{name}/messages/head?timeout=S
 //            takes the oldest message (200, its properties as a JSON object) or none (204) within S seconds.
 using System;

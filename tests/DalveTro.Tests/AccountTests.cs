@@ -6,6 +6,7 @@ using DalveTro.Common.Azure;
 using DalveTro.Common.Events.Account;
 using DalveTro.Common.Properties;
 using DalveTro.Common.Services;
+using Unity;
 using Xunit;
 
 namespace DalveTro.Tests
@@ -79,6 +80,8 @@ namespace DalveTro.Tests
         public async Task DevicesAreListedAndThisOneRenamed()
         {
             await _accounts.CreateNewAccount();
+            // Before its list is fetched, a device manager renames all the same.
+            Assert.True(await _cloud.Container.Resolve<DeviceManagerService>().RenameDevice("Office"));
             var deviceManager = _cloud.Module<DeviceManagerService>();
             string renamed = null;
             _cloud.Events.GetEvent<LocalDeviceRenamedEvent>().Subscribe(name => renamed = name, Microsoft.Practices.Prism.PubSubEvents.ThreadOption.PublisherThread, true);

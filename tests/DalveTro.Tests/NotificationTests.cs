@@ -59,6 +59,11 @@ namespace DalveTro.Tests
         public async Task DevicesAndClipsOfAnotherDeviceArriveAsEvents()
         {
             await StartListening();
+            using (var http = new HttpClient())
+            {
+                var subscription = JObject.Parse(await http.GetStringAsync(_cloud.Server.BaseUrl + "broker/topics/" + Settings.Default.NotificationTag + "/subscriptions/" + Settings.Default.NotificationId));
+                Assert.Equal(TimeSpan.FromHours(Settings.Default.NotificationMessageTTL).TotalSeconds, (double)subscription["DefaultMessageTimeToLive"]);
+            }
             var code = await _cloud.Container.Resolve<IAccountManagerService>().GeneratePairingCode();
 
             var phone = await new OtherDevice(_cloud.Server).Register(code);

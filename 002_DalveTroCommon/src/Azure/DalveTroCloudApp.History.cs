@@ -167,9 +167,9 @@ namespace DalveTro.Common.Azure
             {
                 var file = new Uri(url, UriKind.Absolute);
                 var blob = new CloudBlockBlob(file);
-                // OpenOrCreate does not truncate an existing file, so a shorter download can leave
-                // old trailing bytes in place.
-                return blob.DownloadToFileAsync(filePath, FileMode.OpenOrCreate);
+                // Create truncates an existing file, so no old trailing bytes stay after a shorter
+                // download.
+                return blob.DownloadToFileAsync(filePath, FileMode.Create);
             }
 
             #endregion

@@ -165,8 +165,10 @@ namespace DalveTro.Common.Azure
                 // download.
                 if (_data == null && !String.IsNullOrEmpty(BlobUrl))
                 {
-                    var webClient = new System.Net.WebClient();
-                    _data = webClient.DownloadData(new Uri(BlobUrl, UriKind.Absolute));
+                    using (var webClient = new System.Net.WebClient())
+                    {
+                        _data = webClient.DownloadData(new Uri(BlobUrl, UriKind.Absolute));
+                    }
                 }
                 return _data;
             }

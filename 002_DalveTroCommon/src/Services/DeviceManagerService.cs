@@ -53,27 +53,37 @@ namespace DalveTro.Common.Services
         {
             // Returns null for an unknown id instead of throwing; callers must handle a missing
             // name.
-            return !_registeredDevices.ContainsKey(deviceId) ? null : _registeredDevices[deviceId].DeviceName;
+            lock (_registeredDevices)
+            {
+                return !_registeredDevices.ContainsKey(deviceId) ? null : _registeredDevices[deviceId].DeviceName;
+            }
         }
 
         public async Task<List<RegisteredDevice>> GetRegisteredDevices()
         {
             // The cloud is queried only while the dictionary is empty; once filled, the list
-            // changes only through notifications or an account removal.
+            // changes only through notifications or an account removal. Every use of the dictionary
+            // holds its lock, since notifications change it on background threads.
             if (_registeredDevices.Count <= 0)
             {
                 var devices = await DalveTroCloudApp.Device.GetRegisteredDevices();
                 if (devices != null)
                 {
-                    foreach (var device in devices)
+                    lock (_registeredDevices)
                     {
-                        // Indexer assignment keeps the last entry when the cloud returns a device
-                        // id twice.
-                        _registeredDevices[device.DeviceId] = device;
+                        foreach (var device in devices)
+                        {
+                            // Indexer assignment keeps the last entry when the cloud returns a device
+                            // id twice.
+                            _registeredDevices[device.DeviceId] = device;
+                        }
                     }
                 }
             }
-            return _registeredDevices.Values.ToList();
+            lock (_registeredDevices)
+            {
+                return _registeredDevices.Values.ToList();
+            }
         }
 
         public async Task<bool> RenameDevice(string newName)
@@ -95,9 +105,15 @@ namespace DalveTro.Common.Services
                 return false;
             }
 
-            // Throws KeyNotFoundException if the local device id is not in the loaded list, for
-            // example when the list was never fetched.
-            _registeredDevices[Properties.Settings.Default.DeviceId].DeviceName = newName;
+            // The local entry is renamed only when the list is loaded and holds it.
+            lock (_registeredDevices)
+            {
+                RegisteredDevice device;
+                if (_registeredDevices.TryGetValue(Properties.Settings.Default.DeviceId, out device))
+                {
+                    device.DeviceName = newName;
+                }
+            }
             return true;
         }
 
@@ -132,12 +148,15 @@ namespace DalveTro.Common.Services
 
             // Overwrites any existing entry with the same id, so a repeated notification updates
             // the name and type.
-            _registeredDevices[args.Notification.DeviceId] = new RegisteredDevice
+            lock (_registeredDevices)
             {
-                DeviceId = args.Notification.DeviceId,
-                DeviceName = args.Notification.DeviceName,
-                DeviceType = args.Notification.DeviceType
-            };
+                _registeredDevices[args.Notification.DeviceId] = new RegisteredDevice
+                {
+                    DeviceId = args.Notification.DeviceId,
+                    DeviceName = args.Notification.DeviceName,
+                    DeviceType = args.Notification.DeviceType
+                };
+            }
 
             EventAggregator.GetEvent<DeviceListUpdatedEvent>().Publish(null);
         }
@@ -146,7 +165,10 @@ namespace DalveTro.Common.Services
         {
             if (args.Notification == null || string.IsNullOrEmpty(args.Notification.DeviceId)) { return; }
 
-            _registeredDevices.Remove(args.Notification.DeviceId);
+            lock (_registeredDevices)
+            {
+                _registeredDevices.Remove(args.Notification.DeviceId);
+            }
 
             EventAggregator.GetEvent<DeviceListUpdatedEvent>().Publish(null);
         }
@@ -166,7 +188,10 @@ namespace DalveTro.Common.Services
         {
             // Clearing empties the list, so the next GetRegisteredDevices call fetches again from
             // the cloud.
-            _registeredDevices.Clear();
+            lock (_registeredDevices)
+            {
+                _registeredDevices.Clear();
+            }
         }
 
     }

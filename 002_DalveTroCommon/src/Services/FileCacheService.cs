@@ -163,7 +163,7 @@ namespace DalveTro.Common.Services
         {
             return Task.Factory.StartNew(() =>
             {
-                if (!IsCached(contentType, itemId)){ return false; }
+                if (!IsolatedStorageFile.IsEnabled || !IsCached(contentType, itemId)){ return false; }
 
                 var filePath = GetFilePath(contentType, itemId);
                 return DeleteFile(filePath);

@@ -129,8 +129,9 @@ namespace DalveTro.Common.Services
                 byte[] removedData;
                 var counter = 0;
 
-                // Retries every 100 ms up to the configured count while the removal fails.
-                while (!_dataCache.TryRemove(key, out removedData) && counter < Properties.Settings.Default.ConcurrentDictionaryRetryCount)
+                // Retries every 100 ms up to the configured count while the removal fails. A key that
+                // Remove already took out of the dictionary counts as evicted.
+                while (!_dataCache.TryRemove(key, out removedData) && _dataCache.ContainsKey(key) && counter < Properties.Settings.Default.ConcurrentDictionaryRetryCount)
                 {
                     await Task.Delay(100);
                     counter++;
@@ -158,7 +159,7 @@ namespace DalveTro.Common.Services
             var counter = 0;
 
             // Only the dictionary is updated; the key stays in the eviction queue and is dequeued
-            // later like any other.
+            // later like any other, without a removal.
             while (!_dataCache.TryRemove(new CacheInfo(contentType, itemId), out data) && counter < Properties.Settings.Default.ConcurrentDictionaryRetryCount)
             {
                 await Task.Delay(100);

@@ -157,14 +157,13 @@ namespace DalveTro.Common.Types
         }
 
         /// <summary>
-        /// The display name hash is applied twice and the path is not hashed at all; items equal
-        /// under Equals still get equal hashes because display names equal ignoring case only hash
-        /// alike when their case matches.
+        /// Hashes the display name and path ignoring case, as Equals compares them, so items equal
+        /// under Equals get equal hashes.
         /// </summary>
         public int GetHashCode(ApplicationInfo obj)
         {
-            int result = obj.DisplayName.GetHashCode();
-            result = 31*result + obj.DisplayName.GetHashCode();
+            int result = StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.DisplayName);
+            result = 31*result + StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.Path);
             return 31*result + obj.IsBlacklisted.GetHashCode();
         }
 

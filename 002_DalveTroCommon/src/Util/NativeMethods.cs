@@ -91,6 +91,47 @@ namespace DalveTro.Common.Util
 
         [DllImport("user32.dll")]
         public static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, ref KeyboardHookStruct lParam);
+
+        /// <summary>
+        /// WinVerifyTrust's action that checks a file's Authenticode signature.
+        /// </summary>
+        public static readonly Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        public class WinTrustFileInfo
+        {
+            public int cbStruct = Marshal.SizeOf(typeof(WinTrustFileInfo));
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        /// <summary>
+        /// Checks the file that pFile points to, without UI and without revocation checks.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public class WinTrustData
+        {
+            public int cbStruct = Marshal.SizeOf(typeof(WinTrustData));
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public int dwUIChoice = 2;
+            public int fdwRevocationChecks;
+            public int dwUnionChoice = 1;
+            public IntPtr pFile;
+            public int dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public int dwProvFlags;
+            public int dwUIContext;
+            public IntPtr pSignatureSettings;
+        }
+
+        /// <summary>
+        /// Answers 0 when the file's signature is valid and trusted.
+        /// </summary>
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        public static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, WinTrustData pWVTData);
     }
 
     /// <summary>

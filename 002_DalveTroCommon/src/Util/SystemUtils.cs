@@ -18,11 +18,15 @@ namespace DalveTro.Common.Util
             // Only WMI failures are caught; they give false rather than an error.
             try
             {
-                var windowsOs = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem").Get().OfType<ManagementObject>().First();
-                var caption = windowsOs.GetPropertyValue("Caption") as string;
-                // Any caption containing "Server" counts; a missing or non-string caption counts
-                // as not a server.
-                return caption != null && caption.Contains("Server");
+                using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                using (var results = searcher.Get())
+                {
+                    var windowsOs = results.OfType<ManagementObject>().First();
+                    var caption = windowsOs.GetPropertyValue("Caption") as string;
+                    // Any caption containing "Server" counts; a missing or non-string caption counts
+                    // as not a server.
+                    return caption != null && caption.Contains("Server");
+                }
             }
             catch (ManagementException)
             {

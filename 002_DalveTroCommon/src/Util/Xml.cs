@@ -35,7 +35,21 @@ namespace DalveTro.Common.Util
                 return null;
             }
 
-            var response = req.GetResponse() as HttpWebResponse;
+            HttpWebResponse response;
+            try
+            {
+                response = req.GetResponse() as HttpWebResponse;
+            }
+            catch (WebException e)
+            {
+                // An error status comes as a WebException that holds the response; it is checked
+                // below. Without a response (no connection) the exception goes to the caller.
+                response = e.Response as HttpWebResponse;
+                if (response == null)
+                {
+                    throw;
+                }
+            }
 
             try
             {

@@ -17,12 +17,12 @@ namespace DalveTro.Modules.Converters
    {
       public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
       {
-         // Bindings can supply fewer values while they are still resolving, so this returns early.
-         if (values.Length < 2)
+         // Bindings can supply fewer values, or an unset value, while they are still resolving, so this
+         // returns early.
+         if (values.Length < 2 || !(values[1] is bool))
             return Brushes.Transparent;
 
          var clip = values[0] as ClipboardDataItem;
-         // Throws if values[1] is not a boxed bool.
          var hasDLRElements = (bool)values[1];
 
          // Address clips count only when they carry a location.

@@ -38,10 +38,10 @@ namespace DalveTro.Modules.Converters
                     ? Visibility.Visible
                     : Visibility.Collapsed;
 
-            // Duplicate metadata names make ToDictionary throw.
-            var metadataDictionary = metadata.ToDictionary(
-                property => property.Name,
-                property => WebUtility.HtmlDecode(property.Value));
+            // Of duplicate metadata names, the first one counts.
+            var metadataDictionary = metadata.GroupBy(property => property.Name).ToDictionary(
+                group => group.Key,
+                group => WebUtility.HtmlDecode(group.First().Value));
 
             // Empty strings count as absent, so a blank title does not suppress the full URL.
             var hasImage = metadataDictionary.ContainsKey(Image) && !string.IsNullOrEmpty(metadataDictionary[Image]);

@@ -178,7 +178,10 @@ namespace DalveTro.Modules.Models
       if (result == MessageBoxResult.OK)
       {
         // Clear the model.  The azure event will clear the rest
-        DalveTroDataItems.Clear();
+        lock (_threadLocker)
+        {
+          DalveTroDataItems.Clear();
+        }
         await DalveTroCloudApp.History.DeleteHistory();
       }
     }
@@ -214,7 +217,10 @@ namespace DalveTro.Modules.Models
       {
         // Clearing the list makes the reload a first load, which resets paging and fetches pins
         // again.
-        DalveTroDataItems.Clear();
+        lock (_threadLocker)
+        {
+          DalveTroDataItems.Clear();
+        }
         await LoadNextPage();
       }
     }
@@ -295,12 +301,15 @@ namespace DalveTro.Modules.Models
 
     private void RefreshDataItem(ClipboardDataItem dataItem)
     {
-      var currentIndex = DalveTroDataItems.IndexOf(dataItem);
-      if (currentIndex >= 0 && currentIndex < DalveTroDataItems.Count)
+      lock (_threadLocker)
       {
-        // Moving an item to its own index raises a Move notification, so bound views redraw it
-        // after a pin change without removing and re-adding it.
-        DalveTroDataItems.Move(currentIndex, currentIndex);
+        var currentIndex = DalveTroDataItems.IndexOf(dataItem);
+        if (currentIndex >= 0 && currentIndex < DalveTroDataItems.Count)
+        {
+          // Moving an item to its own index raises a Move notification, so bound views redraw it
+          // after a pin change without removing and re-adding it.
+          DalveTroDataItems.Move(currentIndex, currentIndex);
+        }
       }
     }
 
@@ -326,6 +335,10 @@ namespace DalveTro.Modules.Models
     private async void OnUpdateClipboardItemNotificationEvent(AzureNotificationEventArgs<UpdateClipboardItemNotification> args)
     {
       var updatedDataItem = await DownloadService.GetItemById(args.Notification.ItemId);
+      if (updatedDataItem == null)
+      {
+        return;
+      }
 
       var oldModelItem = LookupDataItem(args.Notification.ItemId);
 
@@ -351,7 +364,7 @@ namespace DalveTro.Modules.Models
           InsertDataItemByTime(updatedDataItem);
         }
 
-        if (_currentClipboardDataItem == oldModelItem)
+        if (oldModelItem != null && _currentClipboardDataItem == oldModelItem)
         {
           UpdateCurrentClipboardItem(updatedDataItem);
         }
@@ -359,7 +372,7 @@ namespace DalveTro.Modules.Models
 
       // A toast appears only for an item not already in the list or one whose content type has
       // changed.
-      if (updatedDataItem != null && (oldModelItem == null || oldModelItem.ContentType != updatedDataItem.ContentType))
+      if (oldModelItem == null || oldModelItem.ContentType != updatedDataItem.ContentType)
       {
         ToastNewItem(updatedDataItem);
       }
@@ -472,14 +485,21 @@ namespace DalveTro.Modules.Models
 
     private void OnClearClipboardHistoryNotificationEvent(AzureNotificationEventArgs<ClearClipboardHistoryNotification> args)
     {
-      DalveTroDataItems.Clear();
+      lock (_threadLocker)
+      {
+        DalveTroDataItems.Clear();
+      }
     }
 
     private void OnDeviceNamesAvailableEvent(object obj)
     {
-      // The loop works on a snapshot, so other threads can change the list while device names are
-      // updated.
-      var currentItems = DalveTroDataItems.ToList();
+      // The loop works on a snapshot, taken under the lock, so other threads can change the list
+      // while device names are updated.
+      List<ClipboardDataItem> currentItems;
+      lock (_threadLocker)
+      {
+        currentItems = DalveTroDataItems.ToList();
+      }
 
       foreach (var dataItem in currentItems)
       {
@@ -490,7 +510,11 @@ namespace DalveTro.Modules.Models
     private void OnLocalDeviceRenamedEvent(string newName)
     {
       // Only items copied on this device pick up the new device name.
-      var currentItems = DalveTroDataItems.ToList().Where(dataItem => dataItem.DeviceId == Settings.Default.DeviceId);
+      List<ClipboardDataItem> currentItems;
+      lock (_threadLocker)
+      {
+        currentItems = DalveTroDataItems.Where(dataItem => dataItem.DeviceId == Settings.Default.DeviceId).ToList();
+      }
 
       foreach (var dataItem in currentItems)
       {
@@ -600,8 +624,11 @@ namespace DalveTro.Modules.Models
 
       // Reached when the list is empty or no item is newer, so the item becomes the newest entry
       // at the top. Only this path sends a new item to the clipboard.
-      DalveTroDataItems.Insert(0, dataItem);
-      TruncateModel();
+      lock (_threadLocker)
+      {
+        DalveTroDataItems.Insert(0, dataItem);
+        TruncateModel();
+      }
       if (!isNewItem) return true;
 
       dataItem.SendToClipboardAndNotify(isRecopy);
@@ -687,7 +714,10 @@ namespace DalveTro.Modules.Models
 
     private void OnAccountRemovedEvent(object obj)
     {
-      DalveTroDataItems.Clear();
+      lock (_threadLocker)
+      {
+        DalveTroDataItems.Clear();
+      }
     }
   }
 }

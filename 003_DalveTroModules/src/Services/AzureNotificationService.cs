@@ -67,9 +67,9 @@ namespace DalveTro.Modules.Services
 
         private void OnAccountRemoved(object obj)
         {
-            // The client is closed only when Running. In any other state the status is just reset,
-            // so no client close is attempted.
-            if (Status != ServiceStatus.Running)
+            // The client is closed only when Running and created. In any other state the status is
+            // just reset, so no client close is attempted.
+            if (Status != ServiceStatus.Running || _subscriptionClient == null)
             {
                 Status = ServiceStatus.Inactive;
                 return;
@@ -141,7 +141,7 @@ namespace DalveTro.Modules.Services
             // example, 24 gives unread messages a one-day lifetime.
             SubscriptionDescription subscription = new SubscriptionDescription(Settings.Default.NotificationTag, Settings.Default.NotificationId)
             {
-                DefaultMessageTimeToLive = new TimeSpan(0, 0, Settings.Default.NotificationMessageTTL, 0)
+                DefaultMessageTimeToLive = new TimeSpan(0, Settings.Default.NotificationMessageTTL, 0, 0)
             };
             try
             {
@@ -192,7 +192,7 @@ namespace DalveTro.Modules.Services
             // dropped after a trace entry.
             if (!Enum.TryParse((String)message.Properties["category"], out category))
             {
-                TraceLogger.Write("Unknown category received from Azure notifications. Category: " + category, false);
+                TraceLogger.Write("Unknown category received from Azure notifications. Category: " + message.Properties["category"], false);
                 return;
             }
 

@@ -152,9 +152,8 @@ namespace DalveTro.Modules.Services
                 throw new NullReferenceException();
             }
 
-            // ContinueWith returns a Task wrapping the inner text upload, so awaiting this only
-            // waits for the blob write, and failures in the continuation or the text upload are
-            // not seen by the caller.
+            // ContinueWith returns a Task wrapping the inner text upload; Unwrap makes awaiting this
+            // wait for the text upload too, so the caller sees failures of either write.
             return ClipboardItem.WriteBlob(imageDataItem, imageDataItem.Image.ToByteArray()).ContinueWith(task =>
             {
                 // The blob write is expected to return a non-empty reference, which becomes the
@@ -167,7 +166,7 @@ namespace DalveTro.Modules.Services
                 imageDataItem.Text = task.Result;
 
                 return UploadTextItem(imageDataItem);
-            });
+            }).Unwrap();
         }
     }
 }

@@ -63,9 +63,9 @@ namespace DalveTro.Modules.Services
         {
             try
             {
-                foreach (var hotKeyToUnregister in _hotKeyList)
+                foreach (var hotKeyToUnregister in new List<HotKey>(_hotKeyList.Keys))
                 {
-                    UnregisterHotKey(hotKeyToUnregister.Key);
+                    UnregisterHotKey(hotKeyToUnregister);
                 }
                 _hotKeyList.Clear();
             }
@@ -95,10 +95,9 @@ namespace DalveTro.Modules.Services
         {
             _hotKeyList.Add(hotKey, 1);
 
-            var keyString = hotKey.Key.ToString();
             if (
                 !NativeMethods.RegisterHotKey(WindowsHookService.WindowHandle, hotKey.Id, (int)hotKey.Modifier,
-                    Convert.ToInt32(keyString[0])))
+                    KeyInterop.VirtualKeyFromKey(hotKey.Key)))
             {
                 TraceLogger.Write("Failed to register HotKey");
             }

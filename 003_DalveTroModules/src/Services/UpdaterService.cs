@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
@@ -59,11 +62,13 @@ namespace DalveTro.Modules.Services
             {
                 try
                 {
-                    var webClient = new WebClient();
-                    var uri = new Uri(EndpointConfig.UpdateServiceEndpointUrl + Properties.Settings.Default.UpdateConfigFilename, UriKind.Absolute);
-                    var updateConfigXml = webClient.DownloadString(uri);
+                    using (var webClient = new WebClient())
+                    {
+                        var uri = new Uri(EndpointConfig.UpdateServiceEndpointUrl + Properties.Settings.Default.UpdateConfigFilename, UriKind.Absolute);
+                        var updateConfigXml = webClient.DownloadString(uri);
 
-                    _updateUrl = GetConfigUpdateUrl(updateConfigXml);
+                        _updateUrl = GetConfigUpdateUrl(updateConfigXml);
+                    }
                     if (string.IsNullOrEmpty(_updateUrl))
                     {
                         return false;
@@ -95,8 +100,10 @@ namespace DalveTro.Modules.Services
                     {
                         File.Delete(_updateLocalPath);
                     }
-                    var webClient = new WebClient();
-                    webClient.DownloadFile(_updateUrl, _updateLocalPath);
+                    using (var webClient = new WebClient())
+                    {
+                        webClient.DownloadFile(_updateUrl, _updateLocalPath);
+                    }
                     return true;
                 }
                 catch (Exception ex)
@@ -162,11 +169,15 @@ namespace DalveTro.Modules.Services
             var timeSinceLastActivity = DateTime.Now - UserActivityMonitorService.LastActivityTime;
             if (timeSinceLastActivity.TotalMilliseconds < Properties.Settings.Default.LaunchUpdateIdleTimeInterval)
             {
-                _launchUpdateTimer.Dispose();
-                _launchUpdateTimer = new Timer(Properties.Settings.Default.AutoUpdateCheckInterval);
-                _launchUpdateTimer.Elapsed +=
-                    (sender, args) => AutoInstallUpdate();
-                _launchUpdateTimer.Start();
+                // Both timers can get here at once; the lock keeps one launch timer alive at a time.
+                lock (_updateCheckTimer)
+                {
+                    _launchUpdateTimer.Dispose();
+                    _launchUpdateTimer = new Timer(Properties.Settings.Default.AutoUpdateCheckInterval);
+                    _launchUpdateTimer.Elapsed +=
+                        (sender, args) => AutoInstallUpdate();
+                    _launchUpdateTimer.Start();
+                }
                 return;
             }
 
@@ -176,7 +187,7 @@ namespace DalveTro.Modules.Services
 
         private static bool InstallUpdateStandard(string updateLocalPath)
         {
-            if (!File.Exists(updateLocalPath))
+            if (!File.Exists(updateLocalPath) || !IsSignedLikeThisProgram(updateLocalPath))
             {
                 return false;
             }
@@ -196,7 +207,7 @@ namespace DalveTro.Modules.Services
 
         private static bool LaunchUpdateElevated(string updateLocalPath)
         {
-            if(!File.Exists(updateLocalPath))
+            if(!File.Exists(updateLocalPath) || !IsSignedLikeThisProgram(updateLocalPath))
             {
                 return false;
             }
@@ -209,6 +220,36 @@ namespace DalveTro.Modules.Services
 
             var process = Process.Start(startInfo);
             return (process != null);
+        }
+
+        /// <summary>
+        /// A downloaded installer is launched only when its Authenticode signature is valid and it is signed
+        /// by the signer of the running program.
+        /// </summary>
+        private static bool IsSignedLikeThisProgram(string updateLocalPath)
+        {
+            var fileInfo = new NativeMethods.WinTrustFileInfo { pcwszFilePath = updateLocalPath };
+            var pFile = Marshal.AllocHGlobal(Marshal.SizeOf(fileInfo));
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, pFile, false);
+                if (NativeMethods.WinVerifyTrust(IntPtr.Zero, NativeMethods.WINTRUST_ACTION_GENERIC_VERIFY_V2, new NativeMethods.WinTrustData { pFile = pFile }) != 0)
+                {
+                    return false;
+                }
+                var runningProgram = Process.GetCurrentProcess().MainModule.FileName;
+                return X509Certificate.CreateFromSignedFile(updateLocalPath).Subject.Equals(X509Certificate.CreateFromSignedFile(runningProgram).Subject);
+            }
+            catch (CryptographicException ex)
+            {
+                ExceptionLogger.Write("The update installer is not signed like this program", ex);
+                return false;
+            }
+            finally
+            {
+                Marshal.DestroyStructure(pFile, typeof(NativeMethods.WinTrustFileInfo));
+                Marshal.FreeHGlobal(pFile);
+            }
         }
 
         private string GetConfigUpdateUrl(string configXml)

@@ -84,11 +84,10 @@ namespace DalveTro.Modules.ViewModels
    return IsValidPhoneNumber();
   }
 
-  private void SendSmsCommand_OnExecuted()
+  private async void SendSmsCommand_OnExecuted()
   {
-   // Set before the send call, so the sent state shows even if the service call fails.
-   InstallationMessageSent = true;
-   AccountManagerService.SendSmsInstallLink(ConstructPhoneNumber());
+   // The sent state shows only when the service sent the message.
+   InstallationMessageSent = await AccountManagerService.SendSmsInstallLink(ConstructPhoneNumber());
   }
 
   private static void SendInstallLinkCommand_OnExecuted()
@@ -98,10 +97,10 @@ namespace DalveTro.Modules.ViewModels
 
   private async void GenerateCodeCommand_OnExecuted()
   {
-   // async void: an exception thrown by GeneratePairingCode is not returned to the caller, and
-   // CodeGenerated stays false in that case.
+   // GeneratePairingCode answers an empty code when it fails, and CodeGenerated stays false in that
+   // case.
    PairingCode = await AccountManagerService.GeneratePairingCode();
-   CodeGenerated = true;
+   CodeGenerated = !string.IsNullOrEmpty(PairingCode);
   }
 
   private void UpdateCommandStates()

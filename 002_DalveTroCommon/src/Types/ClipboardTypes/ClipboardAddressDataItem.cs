@@ -33,10 +33,10 @@ namespace DalveTro.Common.Types.ClipboardTypes
 
                 try
                 {
-                    //remove the CR+LF and replace them with space
-                    var url = String.Format(Settings.Default.MapsEndpoint, Text, Settings.Default.MapsCredentials)
+                    //remove the CR+LF and replace them with space, then escape the text for the URL
+                    var url = String.Format(Settings.Default.MapsEndpoint, Uri.EscapeDataString(Text
                         .Replace("\r", " ")
-                        .Replace("\n", " ");
+                        .Replace("\n", " ")), Settings.Default.MapsCredentials);
                     var doc = Xml.Get(url);
                     if (doc == null)
                         return null;
@@ -84,7 +84,7 @@ namespace DalveTro.Common.Types.ClipboardTypes
         {
             InstrumentationService.LogAction(new UserActionEventData(UserAction.OpenInMap, ItemId, ContentType, actionSource));
 
-            var url = string.Format(Settings.Default.BingMapsGetDirectionsURL, Text);
+            var url = string.Format(Settings.Default.BingMapsGetDirectionsURL, Uri.EscapeDataString(Text));
             Process.Start(url);
         }
     }

@@ -33,6 +33,10 @@ namespace DalveTro.Common.Types.ClipboardTypes
         /// getters return the loading image and no second download is started.
         /// </summary>
         private Cache.ContentType _downloadingTypes;
+        /// <summary>
+        /// Bit flags for the content types whose download failed; their getters return the error image.
+        /// </summary>
+        private Cache.ContentType _failedTypes;
 
         private static readonly BitmapImage _errorImage =
             StaticAssetDictionary.Dictionary["ImageErrorBitmap"] as BitmapImage;
@@ -161,9 +165,17 @@ namespace DalveTro.Common.Types.ClipboardTypes
             }
 
             // Reading these getters on the source item may return the loading or error
-            // placeholder. That placeholder is then written to the caches under this item's id.
-            Image = clipboardImageDataItem.Image;
-            Thumbnail = clipboardImageDataItem.Thumbnail;
+            // placeholder. A placeholder is not written to the caches under this item's id.
+            var image = clipboardImageDataItem.Image;
+            if (image != _loadingImage && image != _errorImage)
+            {
+                Image = image;
+            }
+            var thumbnail = clipboardImageDataItem.Thumbnail;
+            if (thumbnail != _loadingImage && thumbnail != _errorImage)
+            {
+                Thumbnail = thumbnail;
+            }
             ImageMetadata = clipboardImageDataItem.ImageMetadata;
         }
 
@@ -400,18 +412,26 @@ namespace DalveTro.Common.Types.ClipboardTypes
             {
                 return _loadingImage;
             }
+            // After a failed download the item shows the error image; a reload makes a new item,
+            // which downloads again.
+            if (_failedTypes.HasFlag(contentType))
+            {
+                return _errorImage;
+            }
             // The flag is set before the download starts, so a re-entrant getter sees it and
             // returns the placeholder.
             _downloadingTypes |= contentType;
 
             var webClient = new WebClient();
-            webClient.DownloadDataAsync(new Uri(imageUri, UriKind.Absolute));
             webClient.DownloadDataCompleted += (sender, args) =>
                 Task.Run(() =>
                 {
-                    // On a download error the flag for this type stays set, so the item keeps
-                    // showing the loading image and no retry is attempted.
-                    if (args.Error != null) return;
+                    webClient.Dispose();
+                    if (args.Error != null)
+                    {
+                        HandleImageDownloadFailed(contentType);
+                        return;
+                    }
 
                     using (var memoryStream = new MemoryStream(args.Result))
                     {
@@ -422,11 +442,24 @@ namespace DalveTro.Common.Types.ClipboardTypes
                         catch (NotSupportedException ex)
                         {
                             ExceptionLogger.Write("Unable to decode image", ex);
+                            HandleImageDownloadFailed(contentType);
                         }
                     }
                 });
+            webClient.DownloadDataAsync(new Uri(imageUri, UriKind.Absolute));
 
             return _loadingImage;
+        }
+
+        /// <summary>
+        /// Clears the download flag and sets the error state, so the getter shows the error image.
+        /// </summary>
+        private void HandleImageDownloadFailed(Cache.ContentType contentType)
+        {
+            ErrorDownloadingImage = true;
+            _failedTypes |= contentType;
+            _downloadingTypes &= ~contentType;
+            OnPropertyChanged(contentType.ToString());
         }
 
         private void HandleImageDownloaded(Cache.ContentType contentType, BitmapImage newImage, bool success)

@@ -1,6 +1,8 @@
+using System;
 using System.Diagnostics;
 using DalveTro.Common.Azure;
 using DalveTro.Common.Types.Instrumentation;
+using DalveTro.Common.Util;
 
 namespace DalveTro.Common.Types.ClipboardTypes
 {
@@ -31,7 +33,15 @@ namespace DalveTro.Common.Types.ClipboardTypes
         public override void Open(ActionSource actionSource)
         {
             InstrumentationService.LogAction(new UserActionEventData(UserAction.Call, ItemId, ContentType, actionSource, false));
-            Process.Start("tel:" + Text);
+            try
+            {
+                Process.Start("tel:" + Text);
+            }
+            catch (Exception exc)
+            {
+                // No application may be registered for telephone links.
+                ExceptionLogger.Write("Calling the phone number encountered an exception", exc);
+            }
         }
     }
 }
