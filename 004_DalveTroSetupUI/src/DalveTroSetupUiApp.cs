@@ -54,9 +54,17 @@ namespace DalveTroSetupUI
                Arguments = Command.Action == LaunchAction.Uninstall ? "/uninstall" : string.Empty
             };
 
-            System.Diagnostics.Process.Start( startInfo );
-            // Exit code 0 is reported even when the user declines the elevation prompt.
-            Engine.Quit( 0 );
+            // When the user declines the elevation prompt, Start throws and its error code is reported.
+            var exitCode = 0;
+            try
+            {
+               System.Diagnostics.Process.Start( startInfo );
+            }
+            catch ( System.ComponentModel.Win32Exception e )
+            {
+               exitCode = e.NativeErrorCode;
+            }
+            Engine.Quit( exitCode );
             return;
          }
 

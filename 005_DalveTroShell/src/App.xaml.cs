@@ -45,11 +45,11 @@ namespace DalveTro.Shell
                 return;
 
             // keep previous unhandled exception log in directory for debug
-            var lastLogFile = Path.GetDirectoryName(AppEntryPoint.LogFile) + @"\dalvetrocrashlog-" + DateTime.Now.ToString("MM-dd-yy-hh-mm-ss") + ".txt";
+            var lastLogFile = Path.GetDirectoryName(AppEntryPoint.LogFile) + @"\dalvetrocrashlog-" + DateTime.Now.ToString("MM-dd-yy-HH-mm-ss-fff") + ".txt";
 
             LogException(e.ExceptionObject as Exception, "Unhandled Exception");
             // The crash log is copied because the next start deletes dalvetrolog.txt. The timestamp
-            // uses a 12-hour clock to the second, so two crashes in the same second collide.
+            // uses a 24-hour clock to the millisecond, so two crashes get two names.
             File.Copy(AppEntryPoint.LogFile, lastLogFile);
 
             if (TrackCrash())
@@ -77,9 +77,9 @@ namespace DalveTro.Shell
             }
             else //Update tracking
             {
-                // Compares with == rather than >=, so the check runs only on the crash that
-                // reaches the maximum.
-                if (++settings.CrashesInPeriod == settings.MaxCrashesAllowInPeriod)
+                // Compares with >=, so the check also runs on crashes after the maximum, once
+                // restarting stopped and the program was started again by hand.
+                if (++settings.CrashesInPeriod >= settings.MaxCrashesAllowInPeriod)
                 {
                     var totalSecondsSinceFirstCrash = (int)(DateTime.Now - settings.FirstCrashTimeInPeriod).TotalSeconds;
                     if (totalSecondsSinceFirstCrash <= settings.PeriodBeforeDisableCrashAutoRestart)

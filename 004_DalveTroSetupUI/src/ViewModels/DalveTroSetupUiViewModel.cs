@@ -386,7 +386,7 @@ namespace DalveTroSetupUI.ViewModels
                 string formatted = _model.DalveTroSetupUiApp.Engine.FormatString(target);
 
                 // Create a process to start the app
-                Process.Start(_model.DalveTroSetupUiApp.Engine.FormatString(formatted));
+                Process.Start(formatted);
             }
             catch (Exception ex)
             {
@@ -415,15 +415,13 @@ namespace DalveTroSetupUI.ViewModels
                     DalveTroSetupUI.Util.DalveTroMigrationAssistant.CloseDalveTro();
                     DalveTroSetupUI.Util.DalveTroMigrationAssistant.UninstallPreviousDalveTro();
                     _model.PlannedAction = LaunchAction.Install;                
-                    // PlannedAction is Install, yet planning uses the command-line action, here
-                    // and in the branch below.
-                    _model.PlanAction(_model.Command.Action);                    
+                    _model.PlanAction(_model.PlannedAction);                    
                 });
             }
             else
             {
                 _model.PlannedAction = LaunchAction.Install;                
-                _model.PlanAction(_model.Command.Action);                
+                _model.PlanAction(_model.PlannedAction);                
             }
 
 

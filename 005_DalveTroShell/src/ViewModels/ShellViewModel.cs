@@ -24,6 +24,10 @@ namespace DalveTro.Shell.ViewModels
         private readonly IUnityContainer _unityContainer;
         private readonly IDynamicViewService _viewService;
         private IEventAggregator _eventAggregator;
+        /// <summary>
+        /// Set while the main window is hidden to the tray by the hot key, so the next press restores it.
+        /// </summary>
+        private bool _mainWindowHiddenToTray;
 
         [Dependency]
         public IInstrumentationService InstrumentationService { get; set; }
@@ -90,12 +94,14 @@ namespace DalveTro.Shell.ViewModels
                 if (!Common.Properties.Settings.Default.EnableBringAppShortcut)
                     return;
 
-                // A visible main window means the user is in full mode; a hidden one means mini
-                // mode is active, so the toggle acts on the mini window.
-                if (Application.Current.MainWindow.Visibility == Visibility.Visible)
+                // A visible main window, or one the hot key hid to the tray, means the user is in
+                // full mode; another hidden one means mini mode is active, so the toggle acts on the
+                // mini window.
+                if (Application.Current.MainWindow.Visibility == Visibility.Visible || _mainWindowHiddenToTray)
                 {
-                    if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
+                    if (Application.Current.MainWindow.WindowState == WindowState.Minimized || Application.Current.MainWindow.Visibility != Visibility.Visible)
                     {
+                        _mainWindowHiddenToTray = false;
                         ShowMainWindow();
 
                         InstrumentationService.LogAction(new UserActionEventData((UserAction.UnMinimizeApp)));
@@ -103,7 +109,10 @@ namespace DalveTro.Shell.ViewModels
                     else
                     {
                         if (Common.Properties.Settings.Default.MinimizeToSystemTray)
+                        {
                             Application.Current.MainWindow.Visibility = Visibility.Hidden;
+                            _mainWindowHiddenToTray = true;
+                        }
                         else
                             Application.Current.MainWindow.WindowState = WindowState.Minimized;
 
@@ -264,6 +273,7 @@ namespace DalveTro.Shell.ViewModels
             if (AccountManagerService.AccountExists)
             {
                 ShowMiniMode();
+                _mainWindowHiddenToTray = false;
                 // Mini mode is shown before the main window is hidden so a window stays on screen
                 // throughout.
                 HideMainWindow();
