@@ -84,10 +84,11 @@ namespace DalveTro.Modules.ViewModels {
         }
 
         /// <summary>
-        /// Unlike the other two commands, this does not clear ErrorOccurred first. A success leaves
-        /// an earlier error showing.
+        /// Like the other two commands, this clears ErrorOccurred first, so a success does not
+        /// leave an earlier error showing.
         /// </summary>
         async Task PairWithExistingAccount_OnExecuted(string pairingCode) {
+            ErrorOccurred = false;
             var success = await AccountManagerService.PairWithExistingAccount(pairingCode);
             if (success) {
                 InstrumentationService.LogAction(new UserActionEventData(UserAction.SwitchedAccounts));

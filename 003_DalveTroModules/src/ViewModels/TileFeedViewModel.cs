@@ -201,11 +201,12 @@ namespace DalveTro.Modules.ViewModels
 
         /// <summary>
         /// One-shot handler: logs the action recorded when details opened against the item that
-        /// becomes current, then unsubscribes itself.
+        /// becomes current, unless navigation already logged it, then unsubscribes itself.
         /// </summary>
         private void CurrentItemChangedNavigationLog(object sender, EventArgs eventArgs)
         {
-            LogNavigation(_lastAction);
+            if (!string.IsNullOrEmpty(_lastAction))
+                LogNavigation(_lastAction);
             this.DalveTroDataItems.CurrentChanged -= CurrentItemChangedNavigationLog;
         }
 
@@ -232,6 +233,8 @@ namespace DalveTro.Modules.ViewModels
             {
                 // Logged before removal while the current item is still the one being viewed.
                 LogNavigation(LeaveView);
+                // A pending one-shot enter log goes with the closed view.
+                this.DalveTroDataItems.CurrentChanged -= CurrentItemChangedNavigationLog;
                 DynamicViewService.RemoveViewFromRegion("DetailsRegion", "DetailsView");
             }
         }

@@ -50,11 +50,12 @@ namespace DalveTro.Modules.ViewModels.Filters
         private async void RefreshDeviceList(object obj = null)
         {
             var names = await GetDeviceNames();
+            // The "all devices" entry is put first, ahead of the de-duplicated device names, before
+            // the list is published.
+            names.Insert(0, Resources.Properties.Resources.AllDevices);
             // SubfilterNames stays null until the first await completes, so bindings read null
             // before that.
             SubfilterNames = names;
-            // The "all devices" entry is put first, ahead of the de-duplicated device names.
-            SubfilterNames.Insert(0, Resources.Properties.Resources.AllDevices);
             OnPropertyChanged("SubfilterNames");
         }
 
