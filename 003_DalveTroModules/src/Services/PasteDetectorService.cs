@@ -112,7 +112,7 @@ namespace DalveTro.Modules.Services
                     {
                         ClipboardDataItemId = dataItemId,
                         PasteType = pasteType,
-                        DestinationApplicationInfo = ApplicationInfo.FromForgreoundWindow(),
+                        DestinationApplicationInfo = ApplicationInfo.FromForegroundWindow(),
                         IsRecopiedItem = isRecopied
                     });
                 }
