@@ -199,7 +199,7 @@ namespace DalveTro.Shell.ViewModels
         private void HideMiniMode()
         {
             var miniModeWindow = _unityContainer.TryResolve<MiniModeWindow>();
-            miniModeWindow?.HideMinimodeCommand_OnExecuted(null, null);
+            miniModeWindow?.HideMiniModeCommand_OnExecuted(null, null);
         }
 
         private void OnAccountRemovedEvent(object obj)

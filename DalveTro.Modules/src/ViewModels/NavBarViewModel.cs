@@ -22,6 +22,7 @@ using DalveTro.Modules.ViewModels.Filters;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
 using CommonResources = DalveTro.Common.Properties.Resources;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels
 {
@@ -186,7 +187,7 @@ namespace DalveTro.Modules.ViewModels
 		{
 			// Acts only when the content region's context is a ClipboardDataItemModel; otherwise
 			// this does nothing.
-			var model = _regionManager.Regions["ContentRegion"].Context as ClipboardDataItemModel;
+			var model = _regionManager.Regions[RegionNames.ContentRegion].Context as ClipboardDataItemModel;
 			if (model != null)
 			{
 				model.DeleteHistory();
@@ -297,13 +298,13 @@ namespace DalveTro.Modules.ViewModels
 		{
 			// Choosing a type filter closes the About and PairDesktop views if they are open in
 			// the content region.
-			if (DynamicViewService.ViewExists("ContentRegion", "AboutView"))
+			if (DynamicViewService.ViewExists(RegionNames.ContentRegion, ViewNames.AboutView))
 			{
-				DynamicViewService.RemoveViewFromRegion("ContentRegion", "AboutView");
+				DynamicViewService.RemoveViewFromRegion(RegionNames.ContentRegion, ViewNames.AboutView);
 			}
-			if (DynamicViewService.ViewExists("ContentRegion", "PairDesktopView"))
+			if (DynamicViewService.ViewExists(RegionNames.ContentRegion, ViewNames.PairDesktopView))
 			{
-				DynamicViewService.RemoveViewFromRegion("ContentRegion", "PairDesktopView");
+				DynamicViewService.RemoveViewFromRegion(RegionNames.ContentRegion, ViewNames.PairDesktopView);
 			}
 			
 			// The current filter's DisplayName must be a key in _instrumentationTranslation.
@@ -320,12 +321,12 @@ namespace DalveTro.Modules.ViewModels
 		{
 			// The settings view is created only once. Later calls just switch to the requested
 			// tab.
-			if (!DynamicViewService.ViewExists("SettingsRegion", "SettingsView"))
+			if (!DynamicViewService.ViewExists(RegionNames.SettingsRegion, ViewNames.SettingsView))
 			{
-				DynamicViewService.ShowViewInRegion("SettingsRegion", "SettingsView", typeof(SettingsView));
+				DynamicViewService.ShowViewInRegion(RegionNames.SettingsRegion, ViewNames.SettingsView, typeof(SettingsView));
 			}
 
-			DynamicViewService.ActivateView("SettingsViewTabsRegion", settingsPage);
+			DynamicViewService.ActivateView(RegionNames.SettingsViewTabsRegion, settingsPage);
 		}
 	}
 }

@@ -255,7 +255,7 @@ namespace DalveTro.Modules.Models
             PinAction = () =>
             {
               InstrumentationService.LogAction(
-                new UserActionEventData(UserAction.NotificationPinItem, item.ItemId, item.ContentType, "CustomAction"));
+                new UserActionEventData(UserAction.NotificationPinItem, item.ItemId, item.ContentType, ActionSource.CustomAction));
 
               _eventAggregator.GetEvent<ClipboardDataItemPinnedEvent>().Publish(item);
             }
@@ -584,7 +584,7 @@ namespace DalveTro.Modules.Models
         {
           InstrumentationService.LogAction(
             new UserActionEventData(UserAction.NotifyWithNoAction, currentItem.ItemId, dataItem.ContentType,
-              "CustomAction"));
+              ActionSource.CustomAction));
           return false;
         }
 
@@ -592,7 +592,7 @@ namespace DalveTro.Modules.Models
         {
           InstrumentationService.LogAction(
             new UserActionEventData(UserAction.NotifyWithNoAction, nextItem.ItemId, dataItem.ContentType,
-              "CustomAction"));
+              ActionSource.CustomAction));
           return false;
         }
 
@@ -709,7 +709,7 @@ namespace DalveTro.Modules.Models
       }
 
       InstrumentationService.LogAction(
-        new UserActionEventData(userAction, clipboardDataItemId, contentType, "CustomAction", true));
+        new UserActionEventData(userAction, clipboardDataItemId, contentType, ActionSource.CustomAction, true));
     }
 
     private void OnAccountRemovedEvent(object obj)

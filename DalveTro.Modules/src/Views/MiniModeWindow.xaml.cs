@@ -120,7 +120,7 @@ namespace DalveTro.Modules.Views
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="ExecutedRoutedEventArgs"/> instance containing the event data.</param>
-        public void HideMinimodeCommand_OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
+        public void HideMiniModeCommand_OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             Visibility = Visibility.Hidden;
         }

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows.Input;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels {
     /// <summary>
@@ -46,15 +47,15 @@ namespace DalveTro.Modules.ViewModels {
         void GoToAbout_OnExecuted() {
             // Returns early if the view is already shown, so reselecting its tab does not rebuild
             // it.
-            if (DynamicViewService.ViewExists("ContentRegion", "AboutView")) return;
-            DynamicViewService.RemoveAllViewsFromRegion("ContentRegion");
-            DynamicViewService.ShowViewInRegion("ContentRegion", "AboutView", typeof(AboutView));
+            if (DynamicViewService.ViewExists(RegionNames.ContentRegion, ViewNames.AboutView)) return;
+            DynamicViewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
+            DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.AboutView, typeof(AboutView));
         }
 
         void GoToStart_OnExecuted() {
-            if (DynamicViewService.ViewExists("ContentRegion", "GetStartedView")) return;
-            DynamicViewService.RemoveAllViewsFromRegion("ContentRegion");
-            DynamicViewService.ShowViewInRegion("ContentRegion", "GetStartedView", typeof(GetStartedView));
+            if (DynamicViewService.ViewExists(RegionNames.ContentRegion, ViewNames.GetStartedView)) return;
+            DynamicViewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
+            DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.GetStartedView, typeof(GetStartedView));
         }
 
         public class Link {

@@ -26,6 +26,7 @@ using DalveTro.Common.Util;
 using DalveTro.Modules.Models;
 using DalveTro.Modules.Services;
 using SendKeys = System.Windows.Forms.SendKeys;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels
 {
@@ -104,7 +105,7 @@ namespace DalveTro.Modules.ViewModels
 
         public MiniModeViewModel(IRegionManager regionManager, IWindowsHookService windowsHookService, ActionModel actionModel)
         {
-            var contentDataModel = regionManager.Regions["ContentRegion"].Context as ClipboardDataItemModel;
+            var contentDataModel = regionManager.Regions[RegionNames.ContentRegion].Context as ClipboardDataItemModel;
             if(contentDataModel == null)
             {
                 throw new NullReferenceException("ClipboardDataItem in Region context is null");

@@ -4,6 +4,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using DalveTro.Modules.Services;
 using Unity;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels
 {
@@ -24,7 +25,7 @@ namespace DalveTro.Modules.ViewModels
 
         private void CloseSettingsViewCommand_OnExecuted()
         {
-            DynamicViewService.RemoveAllViewsFromRegion("SettingsRegion");
+            DynamicViewService.RemoveAllViewsFromRegion(RegionNames.SettingsRegion);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Regions;
 using DalveTro.Modules.ViewModels;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.Views
 {
@@ -15,7 +16,7 @@ namespace DalveTro.Modules.Views
 		{
 			// Set before InitializeComponent, so XAML bindings already see the details context
 			// when they are created.
-			DataContext = regionManager.Regions["DetailsRegion"].Context;
+			DataContext = regionManager.Regions[RegionNames.DetailsRegion].Context;
 			Focusable = true;
 			InitializeComponent();
 

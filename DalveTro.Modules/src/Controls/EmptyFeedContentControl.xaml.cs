@@ -15,11 +15,7 @@ namespace DalveTro.Modules.Controls
 		public static readonly DependencyProperty HeaderTextProperty =
 			DependencyProperty.Register("HeaderText", typeof(string), typeof(EmptyFeedContentControl), new PropertyMetadata(null));
 
-		/// <summary>
-		/// The field name is misspelled, but the property is registered as "HighlightText", which
-		/// is the name bindings and XAML use.
-		/// </summary>
-		public static readonly DependencyProperty HightlightTextProperty = 
+		public static readonly DependencyProperty HighlightTextProperty = 
 			DependencyProperty.Register("HighlightText", typeof(string), typeof(EmptyFeedContentControl), new PropertyMetadata(null));
 
 		public static readonly DependencyProperty TrailingTextProperty = 
@@ -45,8 +41,8 @@ namespace DalveTro.Modules.Controls
 
 		public string HighlightText 
 		{
-			get { return (string) GetValue(HightlightTextProperty);  }
-			set { SetValue (HightlightTextProperty, value); }
+			get { return (string) GetValue(HighlightTextProperty);  }
+			set { SetValue (HighlightTextProperty, value); }
 		}
 
 		public string TrailingText

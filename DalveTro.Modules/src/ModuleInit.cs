@@ -16,6 +16,7 @@ using DalveTro.Modules.Views.Settings;
 using DalveTro.Common.Events.Account;
 using DalveTro.Common.Properties;
 using DalveTro.Common.Services;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules
 {
@@ -61,13 +62,13 @@ namespace DalveTro.Modules
 
             if (AccountManagerService.AccountExists)
             {
-                DynamicViewService.ShowViewInRegion("ContentRegion", "TileFeedView", typeof(TileFeedView));
-                DynamicViewService.ShowViewInRegion("NavRegion", "NavBarView", typeof(NavBarView));
+                DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.TileFeedView, typeof(TileFeedView));
+                DynamicViewService.ShowViewInRegion(RegionNames.NavRegion, ViewNames.NavBarView, typeof(NavBarView));
             }
             else
             {
-                DynamicViewService.ShowViewInRegion("ContentRegion", "GetStartedView", typeof(GetStartedView));
-                DynamicViewService.ShowViewInRegion("NavRegion", "FirstRunNavBarView", typeof(FirstRunNavBarView));
+                DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.GetStartedView, typeof(GetStartedView));
+                DynamicViewService.ShowViewInRegion(RegionNames.NavRegion, ViewNames.FirstRunNavBarView, typeof(FirstRunNavBarView));
 
                 //Let's show the window if we need the user to take action.
                 Application.Current.MainWindow.Show();
@@ -77,7 +78,7 @@ namespace DalveTro.Modules
 
             InstrumentationService.LogAction(new UserActionEventData(UserAction.ApplicationStarted));
 
-            DynamicViewService.ShowViewInRegion("HiddenConfigRegion", typeof (HiddenConfigView));
+            DynamicViewService.ShowViewInRegion(RegionNames.HiddenConfigRegion, typeof (HiddenConfigView));
 
             EventAggregator.GetEvent<AccountAvailableEvent>().Subscribe(OnAccountAvailable);
 
@@ -114,10 +115,10 @@ namespace DalveTro.Modules
         /// </summary>
         private void RegisterSettingsViews()
         {
-            RegionManager.RegisterViewWithRegion("SettingsViewTabsRegion", typeof(GeneralSettingsView));
-            RegionManager.RegisterViewWithRegion("SettingsViewTabsRegion", typeof(PairDeviceSettingsView));
-            RegionManager.RegisterViewWithRegion("SettingsViewTabsRegion", typeof(OptionsSettingsView));
-            RegionManager.RegisterViewWithRegion("SettingsViewTabsRegion", typeof(MyDevicesSettingsView));
+            RegionManager.RegisterViewWithRegion(RegionNames.SettingsViewTabsRegion, typeof(GeneralSettingsView));
+            RegionManager.RegisterViewWithRegion(RegionNames.SettingsViewTabsRegion, typeof(PairDeviceSettingsView));
+            RegionManager.RegisterViewWithRegion(RegionNames.SettingsViewTabsRegion, typeof(OptionsSettingsView));
+            RegionManager.RegisterViewWithRegion(RegionNames.SettingsViewTabsRegion, typeof(MyDevicesSettingsView));
         }
 
         /// <summary>
@@ -127,8 +128,8 @@ namespace DalveTro.Modules
         {
             // The mini mode window and the view inside it share one view model.
             UnityContainer.RegisterType<MiniModeViewModel>(new ContainerControlledLifetimeManager());
-            RegionManager.RegisterViewWithRegion("MiniModeRegion", typeof(MiniModeView));
-            RegionManager.RegisterViewWithRegion("MiniModeHeaderRegion", typeof(MiniModeHeaderView));
+            RegionManager.RegisterViewWithRegion(RegionNames.MiniModeRegion, typeof(MiniModeView));
+            RegionManager.RegisterViewWithRegion(RegionNames.MiniModeHeaderRegion, typeof(MiniModeHeaderView));
 
             // Setup MiniMode custom action
             SetupMiniModeAction();
@@ -148,7 +149,7 @@ namespace DalveTro.Modules
         /// </summary>
         private void SetupMiniModeAction()
         {
-            RegionManager.RegisterViewWithRegion("MiniModeActionRegion", typeof(MiniModeActionView));
+            RegionManager.RegisterViewWithRegion(RegionNames.MiniModeActionRegion, typeof(MiniModeActionView));
 
             // Get an instance of the ActionModel and register it to be used for the action view Model.
             var model = UnityContainer.TryResolve<Models.ActionModel>();

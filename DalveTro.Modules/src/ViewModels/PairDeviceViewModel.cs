@@ -9,6 +9,7 @@ using DalveTro.Modules.Services;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
 using DalveTro.Resources.Properties;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels {
     /// <summary>
@@ -17,7 +18,7 @@ namespace DalveTro.Modules.ViewModels {
     /// view.
     /// </summary>
     public class PairDeviceViewModel : BindableBase {
-        bool _errorOccured;
+        bool _errorOccurred;
         string _lastPairingCode;
         string _errorMessage;
 
@@ -31,8 +32,8 @@ namespace DalveTro.Modules.ViewModels {
         public IInstrumentationService InstrumentationService { get; set; }
 
         public bool ErrorOccurred {
-            get { return _errorOccured; }
-            private set { SetProperty(ref _errorOccured, value); }
+            get { return _errorOccurred; }
+            private set { SetProperty(ref _errorOccurred, value); }
         }
 
         public string ErrorMessage {
@@ -94,18 +95,18 @@ namespace DalveTro.Modules.ViewModels {
                 InstrumentationService.LogAction(new UserActionEventData(UserAction.SwitchedAccounts));
                 // Both regions are emptied before the feed and nav bar are shown, so no first-run
                 // views are left behind.
-                DynamicViewService.RemoveAllViewsFromRegion("NavRegion");
-                DynamicViewService.RemoveAllViewsFromRegion("ContentRegion");
+                DynamicViewService.RemoveAllViewsFromRegion(RegionNames.NavRegion);
+                DynamicViewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
 
-                DynamicViewService.ShowViewInRegion("ContentRegion", "TileFeedView", typeof(TileFeedView));
-                DynamicViewService.ShowViewInRegion("NavRegion", "NavBarView", typeof(NavBarView));
+                DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.TileFeedView, typeof(TileFeedView));
+                DynamicViewService.ShowViewInRegion(RegionNames.NavRegion, ViewNames.NavBarView, typeof(NavBarView));
 
                 // The settings view is added only once, so repeated pairing does not stack
                 // duplicates in its region.
-                if (!DynamicViewService.ViewExists("SettingsRegion", "SettingsView")) {
-                    DynamicViewService.ShowViewInRegion("SettingsRegion", "SettingsView", typeof(SettingsView));
+                if (!DynamicViewService.ViewExists(RegionNames.SettingsRegion, ViewNames.SettingsView)) {
+                    DynamicViewService.ShowViewInRegion(RegionNames.SettingsRegion, ViewNames.SettingsView, typeof(SettingsView));
                 }
-                DynamicViewService.ActivateView("SettingsViewTabsRegion", typeof(PairDeviceSettingsView));
+                DynamicViewService.ActivateView(RegionNames.SettingsViewTabsRegion, typeof(PairDeviceSettingsView));
                 OnPropertyChanged("IsPaired");
             }
             else {

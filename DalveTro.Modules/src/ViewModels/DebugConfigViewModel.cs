@@ -24,7 +24,7 @@ namespace DalveTro.Modules.ViewModels
         public DebugConfigViewModel()
         {
             EndPointChangedCommand = new DelegateCommand(EndPointChangedCommand_OnExecuted);
-            CreateAccountCommand = new DelegateCommand(CreateAccountCommon_OnExecute, CreateAccountCommand_OnCanExecute);
+            CreateAccountCommand = new DelegateCommand(CreateAccountCommand_OnExecute, CreateAccountCommand_OnCanExecute);
             DeleteAccountCommand = new DelegateCommand(DeleteAccountCommand_OnExecute, DeleteAccountCommand_OnCanExecute);
 
             var endpoints = new List<EndpointConfig>
@@ -55,7 +55,7 @@ namespace DalveTro.Modules.ViewModels
         /// <summary>
         /// Creates a new account.
         /// </summary>
-        private async void CreateAccountCommon_OnExecute()
+        private async void CreateAccountCommand_OnExecute()
         {
             await AccountManager.CreateNewAccount();
             UpdateCommandStates();

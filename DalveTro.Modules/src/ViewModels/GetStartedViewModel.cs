@@ -7,6 +7,7 @@ using DalveTro.Common.Types.Instrumentation;
 using DalveTro.Modules.Services;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels {
     /// <summary>
@@ -23,11 +24,11 @@ namespace DalveTro.Modules.ViewModels {
         [Dependency]
         public IInstrumentationService InstrumentationService { get; set; }
 
-        bool _errorOccured;
+        bool _errorOccurred;
 
         public bool ErrorOccurred {
-            get { return _errorOccured; }
-            private set { SetProperty(ref _errorOccured, value); }
+            get { return _errorOccurred; }
+            private set { SetProperty(ref _errorOccurred, value); }
         }
 
         public DelegateCommand NewAccountCommand { get; private set; }
@@ -44,8 +45,8 @@ namespace DalveTro.Modules.ViewModels {
         }
 
         void ExistingAccount_OnExecuted() {
-            DynamicViewService.RemoveAllViewsFromRegion("ContentRegion");
-            DynamicViewService.ShowViewInRegion("ContentRegion", "PairDesktopView", typeof(PairDesktopView));
+            DynamicViewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
+            DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.PairDesktopView, typeof(PairDesktopView));
         }
 
         /// <summary>
@@ -63,18 +64,18 @@ namespace DalveTro.Modules.ViewModels {
                 // This region swap matches the one after a successful pairing: clear nav and
                 // content, show the feed and nav bar, add settings once, then open the pairing
                 // tab.
-                DynamicViewService.RemoveAllViewsFromRegion("NavRegion");
-                DynamicViewService.RemoveAllViewsFromRegion("ContentRegion");
+                DynamicViewService.RemoveAllViewsFromRegion(RegionNames.NavRegion);
+                DynamicViewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
 
               
-                DynamicViewService.ShowViewInRegion("ContentRegion", "TileFeedView", typeof(TileFeedView));
-                DynamicViewService.ShowViewInRegion("NavRegion", "NavBarView", typeof(NavBarView));
+                DynamicViewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.TileFeedView, typeof(TileFeedView));
+                DynamicViewService.ShowViewInRegion(RegionNames.NavRegion, ViewNames.NavBarView, typeof(NavBarView));
 
-                if (!DynamicViewService.ViewExists("SettingsRegion", "SettingsView"))
+                if (!DynamicViewService.ViewExists(RegionNames.SettingsRegion, ViewNames.SettingsView))
                 {
-                    DynamicViewService.ShowViewInRegion("SettingsRegion", "SettingsView", typeof(SettingsView));
+                    DynamicViewService.ShowViewInRegion(RegionNames.SettingsRegion, ViewNames.SettingsView, typeof(SettingsView));
                 }
-                DynamicViewService.ActivateView("SettingsViewTabsRegion", typeof(PairDeviceSettingsView));
+                DynamicViewService.ActivateView(RegionNames.SettingsViewTabsRegion, typeof(PairDeviceSettingsView));
 
             } else {
                 //We're in trouble. This app depends on AccountManagerService currently

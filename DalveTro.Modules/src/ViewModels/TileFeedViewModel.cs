@@ -18,6 +18,7 @@ using Unity.Lifetime;
 using DalveTro.Modules.Views;
 using DalveTro.Modules.Views.Settings;
 using DelegateCommandBase = Microsoft.Practices.Prism.Commands.DelegateCommandBase;
+using DalveTro.Common.Config;
 
 namespace DalveTro.Modules.ViewModels
 {
@@ -71,7 +72,7 @@ namespace DalveTro.Modules.ViewModels
 
         public NavBarViewModel NavBarViewModel
         {
-            get { return DynamicViewService.GetView("NavBarView", "NavRegion").DataContext as NavBarViewModel; }
+            get { return DynamicViewService.GetView(ViewNames.NavBarView, RegionNames.NavRegion).DataContext as NavBarViewModel; }
         }
 
         public ListCollectionView DalveTroDataItems { get; set; }
@@ -89,8 +90,8 @@ namespace DalveTro.Modules.ViewModels
             // "TileFeedCollection".
             unityContainer.RegisterInstance(typeof(ICollectionView), "TileFeedCollection", DalveTroDataItems, new ContainerControlledLifetimeManager());
 
-            regionManager.Regions["ContentRegion"].Context = clipboardDataModel;
-            regionManager.Regions["DetailsRegion"].Context = this;
+            regionManager.Regions[RegionNames.ContentRegion].Context = clipboardDataModel;
+            regionManager.Regions[RegionNames.DetailsRegion].Context = this;
 
             // The first page is loaded in the background only when an auth token is stored;
             // otherwise the feed starts empty.
@@ -157,12 +158,12 @@ namespace DalveTro.Modules.ViewModels
 
         private void GoToAboutCommand_Executed()
         {
-            if (!DynamicViewService.ViewExists("SettingsRegion", "SettingsView"))
+            if (!DynamicViewService.ViewExists(RegionNames.SettingsRegion, ViewNames.SettingsView))
             {
-                DynamicViewService.ShowViewInRegion("SettingsRegion", "SettingsView", typeof(SettingsView));
+                DynamicViewService.ShowViewInRegion(RegionNames.SettingsRegion, ViewNames.SettingsView, typeof(SettingsView));
             }
 
-            DynamicViewService.ActivateView("SettingsViewTabsRegion", typeof(GeneralSettingsView));
+            DynamicViewService.ActivateView(RegionNames.SettingsViewTabsRegion, typeof(GeneralSettingsView));
         }
         
         private void LoadMoreHistoryCommand_Executed()
@@ -216,9 +217,9 @@ namespace DalveTro.Modules.ViewModels
         /// </summary>
         private void OpenDetailsCommand_Executed()
         {
-            if (!DynamicViewService.ViewExists("DetailsRegion", "DetailsView"))
+            if (!DynamicViewService.ViewExists(RegionNames.DetailsRegion, ViewNames.DetailsView))
             {
-                DynamicViewService.ShowViewInRegion("DetailsRegion", "DetailsView", typeof(DetailsView));
+                DynamicViewService.ShowViewInRegion(RegionNames.DetailsRegion, ViewNames.DetailsView, typeof(DetailsView));
 
                 _lastAction = EnterView;
                 // Enter logging is deferred to the next current-item change, since the selection
@@ -229,13 +230,13 @@ namespace DalveTro.Modules.ViewModels
 
         private void CloseDetailsCommand_Executed()
         {
-            if (DynamicViewService.ViewExists("DetailsRegion", "DetailsView"))
+            if (DynamicViewService.ViewExists(RegionNames.DetailsRegion, ViewNames.DetailsView))
             {
                 // Logged before removal while the current item is still the one being viewed.
                 LogNavigation(LeaveView);
                 // A pending one-shot enter log goes with the closed view.
                 this.DalveTroDataItems.CurrentChanged -= CurrentItemChangedNavigationLog;
-                DynamicViewService.RemoveViewFromRegion("DetailsRegion", "DetailsView");
+                DynamicViewService.RemoveViewFromRegion(RegionNames.DetailsRegion, ViewNames.DetailsView);
             }
         }
 
