@@ -28,16 +28,16 @@ namespace DalveTroSetupUI.Controls
 
          // The sender is known to be a FrameworkElement whose DataContext is an
          // InstalledViewMenuModel here, so this cast never yields null.
-         Models.InstalledViewMenuModel obj = ( ( System.Windows.FrameworkElement ) sender ).DataContext as Models.InstalledViewMenuModel;
+         Models.InstalledViewMenuModel menuModel = ( ( System.Windows.FrameworkElement ) sender ).DataContext as Models.InstalledViewMenuModel;
 
-         if ( obj.LoadedCommand == null )
+         if ( menuModel.LoadedCommand == null )
          {
             return;
          }
 
          // Passes this control rather than the button as the command target, so the routed command
          // starts routing from the tile's own element.
-         obj.LoadedCommand.Execute( obj , this );
+         menuModel.LoadedCommand.Execute( menuModel , this );
       }
    }
 }

@@ -60,26 +60,19 @@ namespace DalveTroSetupUI.Util
 
             foreach ( string uninstallString in
                   ( from subkeyName in key.GetSubKeyNames()
-                    select key.OpenSubKey( subkeyName ) into regSubKey
+                    let regSubKey = key.OpenSubKey( subkeyName )
                     where regSubKey != null
-                    select new { regSubKey , displayName = regSubKey.GetValue( "DisplayName" ) as string }
-                       into e
-                       select new { e , uninstallString = e.regSubKey.GetValue( "UninstallString" ) as string }
-                          into e
-                          select new
-                          {
-                             // A missing VersionMinor counts as 0, so entries that lack the value
-                             // still match.
-                             e ,
-                             versionMinor = e.e.regSubKey.GetValueNames().Contains( "VersionMinor" ) ?
-                                   Convert.ToInt32( e.e.regSubKey.GetValue( "VersionMinor" ) ) : 0
-                          }
-                             into e
-                             where !string.IsNullOrEmpty( e.e.e.displayName ) &&
-                                   e.e.e.displayName == DalveTroDisplayName && e.versionMinor == 0 &&
-                                   !string.IsNullOrEmpty( e.e.uninstallString ) &&
-                                   e.e.uninstallString.StartsWith( DalveTroInstallationEngine , StringComparison.InvariantCultureIgnoreCase )
-                             select e.e.uninstallString ) )
+                    let displayName = regSubKey.GetValue( "DisplayName" ) as string
+                    let uninstallString = regSubKey.GetValue( "UninstallString" ) as string
+                    // A missing VersionMinor counts as 0, so entries that lack the value
+                    // still match.
+                    let versionMinor = regSubKey.GetValueNames().Contains( "VersionMinor" ) ?
+                          Convert.ToInt32( regSubKey.GetValue( "VersionMinor" ) ) : 0
+                    where !string.IsNullOrEmpty( displayName ) &&
+                          displayName == DalveTroDisplayName && versionMinor == 0 &&
+                          !string.IsNullOrEmpty( uninstallString ) &&
+                          uninstallString.StartsWith( DalveTroInstallationEngine , StringComparison.InvariantCultureIgnoreCase )
+                    select uninstallString ) )
             {
                // Skips the entry for the product this bundle installs and keeps only the first
                // other matching entry.

@@ -45,10 +45,10 @@ namespace DalveTroSetupUI
             // so the unelevated run does no work.
             var proc = System.Diagnostics.Process.GetCurrentProcess();
             // ReSharper disable once PossibleNullReferenceException
-            var lPath = proc.MainModule.FileName; 
+            var exePath = proc.MainModule.FileName;
             // Only the uninstall action is carried across; every other command line option is
             // dropped in the relaunch.
-            var startInfo = new System.Diagnostics.ProcessStartInfo( lPath )
+            var startInfo = new System.Diagnostics.ProcessStartInfo( exePath )
             {
                Verb = "runas",
                Arguments = Command.Action == LaunchAction.Uninstall ? "/uninstall" : string.Empty
@@ -114,7 +114,7 @@ namespace DalveTroSetupUI
          }
 
          // Create the Application
-         Application app = new Application();
+         new Application();
 
          // Merge in your application resources
          if ( Application.Current != null )

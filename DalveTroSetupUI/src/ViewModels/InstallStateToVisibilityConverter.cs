@@ -27,15 +27,15 @@ namespace DalveTroSetupUI.ViewModels
                 return Visibility.Hidden;
             }
 
-            var param = parameter as ResourceDictionary;            
-            var equals = (bool)param["Equals"]; // invert the result            
-            DalveTroSetupUiModel.InstallState ptState;
+            var settings = parameter as ResourceDictionary;            
+            var equals = (bool)settings["Equals"]; // invert the result            
+            DalveTroSetupUiModel.InstallState expectedState;
             var modelState = (DalveTroSetupUiModel.InstallState)value;
             // A state name that fails to parse counts as not matched; for example, with Equals
             // false an unknown name gives Visible.
-            var ptStateSuccess = Enum.TryParse(param["InstallState"].ToString(), out ptState);
+            var parsed = Enum.TryParse(settings["InstallState"].ToString(), out expectedState);
 
-            if (ptStateSuccess == false || ptState != modelState)
+            if (!parsed || expectedState != modelState)
             {
                 // not matched
                 return equals ? Visibility.Hidden : Visibility.Visible;
