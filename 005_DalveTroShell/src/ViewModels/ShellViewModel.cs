@@ -54,7 +54,7 @@ namespace DalveTro.Shell.ViewModels
 
             _eventAggregator = eventAggregator;
             _eventAggregator.GetEvent<AccountRemovedEvent>().Subscribe(OnAccountRemovedEvent);
-            _eventAggregator.GetEvent<HoyKeyPressedEvent>().Subscribe(OnHotKeyPressedEvent);
+            _eventAggregator.GetEvent<HotKeyPressedEvent>().Subscribe(OnHotKeyPressedEvent);
             _eventAggregator.GetEvent<LaunchMiniModePopoutWindowEvent>().Subscribe(OnMiniModePopoutWindowEvent);
             _eventAggregator.GetEvent<LaunchLastShownWindowEvent>().Subscribe(OnLaunchLastShownWindowEvent);
 

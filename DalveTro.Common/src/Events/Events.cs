@@ -13,7 +13,7 @@ namespace DalveTro.Common.Events
     /// <summary>
     /// Published with the registered hot key that was pressed.
     /// </summary>
-    public class HoyKeyPressedEvent : PubSubEvent<HotKey>
+    public class HotKeyPressedEvent : PubSubEvent<HotKey>
     {
     }
 }

@@ -116,7 +116,7 @@ namespace DalveTro.Modules.Services
                 return IntPtr.Zero;
             }
 
-            EventAggregator.GetEvent<HoyKeyPressedEvent>().Publish(hotKey);
+            EventAggregator.GetEvent<HotKeyPressedEvent>().Publish(hotKey);
 
             handled = true;
             return IntPtr.Zero;

@@ -354,9 +354,9 @@ namespace DalveTro.Modules.ViewModels
                 {
                     ExceptionLogger.Write("Exception trying to paste to process: ", ex);
                 }
-                catch (Win32Exception huex)
+                catch (Win32Exception ex)
                 {
-                    ExceptionLogger.Write("Exception trying to paste to process: ", huex);
+                    ExceptionLogger.Write("Exception trying to paste to process: ", ex);
                 }
             }
 

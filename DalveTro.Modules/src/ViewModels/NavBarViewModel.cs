@@ -135,7 +135,7 @@ namespace DalveTro.Modules.ViewModels
 				var item = o as ClipboardDataItem;
 
 				if (SourceFilters.Cast<IDataItemFilter>().Any(
-					filt => !filt.FilterDataItem(item, filt.DisplayName)))
+					sourceFilter => !sourceFilter.FilterDataItem(item, sourceFilter.DisplayName)))
 				{
 					return false;
 				}
