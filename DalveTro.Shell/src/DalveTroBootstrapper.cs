@@ -30,9 +30,7 @@ namespace DalveTro.Shell
 
             // Services are registered first because the shell view and its view model may depend
             // on them.
-            var shellView = Container.TryResolve<ShellView>();
-
-            return shellView;
+            return Container.TryResolve<ShellView>();
         }
 
         protected override void InitializeShell()

@@ -45,12 +45,12 @@ namespace DalveTro.Shell
                 return;
 
             // keep previous unhandled exception log in directory for debug
-            var lastLogFile = Path.GetDirectoryName(AppEntryPoint.LogFile) + @"\dalvetrocrashlog-" + DateTime.Now.ToString("MM-dd-yy-HH-mm-ss-fff") + ".txt";
+            var crashLogFile = Path.GetDirectoryName(AppEntryPoint.LogFile) + @"\dalvetrocrashlog-" + DateTime.Now.ToString("MM-dd-yy-HH-mm-ss-fff") + ".txt";
 
             LogException(e.ExceptionObject as Exception, "Unhandled Exception");
             // The crash log is copied because the next start deletes dalvetrolog.txt. The timestamp
             // uses a 24-hour clock to the millisecond, so two crashes get two names.
-            File.Copy(AppEntryPoint.LogFile, lastLogFile);
+            File.Copy(AppEntryPoint.LogFile, crashLogFile);
 
             if (TrackCrash())
             {

@@ -98,9 +98,9 @@ namespace DalveTro.Shell
                 {
                     var mo = (ManagementObject)managementObject;
                     var propertyDatas = mo.Properties;
-                    foreach (var sp in propertyDatas.Cast<PropertyData>().Where(sp => mo[sp.Name] != null))
+                    foreach (var property in propertyDatas.Cast<PropertyData>().Where(property => mo[property.Name] != null))
                     {
-                        TraceLogger.Write(sp.Name + " : " + mo[sp.Name], false);
+                        TraceLogger.Write(property.Name + " : " + mo[property.Name], false);
                     }
                 }
             }
@@ -202,7 +202,7 @@ namespace DalveTro.Shell
         private static string FindLastVersionConfig(string configPath)
         {
             var maxVersion = new Version(0, 0, 0, 0);
-            var maxLastUpgradeVersion = string.Empty;
+            var maxVersionDirectory = string.Empty;
             var firstUpgradableVersion = new Version(1, 2, 3, 0);
             // Folders are matched by a four-part name pattern; names that still fail
             // Version.TryParse are skipped.
@@ -211,22 +211,22 @@ namespace DalveTro.Shell
                 var extractedVersion = directory.Substring(directory.LastIndexOf("\\", StringComparison.InvariantCultureIgnoreCase) + 1); // Extract version
                 if (string.IsNullOrEmpty(extractedVersion))
                     continue;
-                Version config;
-                if (!Version.TryParse(extractedVersion, out config))
+                Version directoryVersion;
+                if (!Version.TryParse(extractedVersion, out directoryVersion))
                     continue;
                 // verify that version to upgrade is higher than previous version highest but lower than current version
-                if (config.CompareTo(maxVersion) > 0 && config.CompareTo(Assembly.GetEntryAssembly().GetName().Version) < 0)
+                if (directoryVersion.CompareTo(maxVersion) > 0 && directoryVersion.CompareTo(Assembly.GetEntryAssembly().GetName().Version) < 0)
                 {
-                    maxVersion = config;
-                    maxLastUpgradeVersion = directory;
+                    maxVersion = directoryVersion;
+                    maxVersionDirectory = directory;
                 }
             }
 
             // Check if need for config upgrade or is version too early to upgrade
-            if ((string.IsNullOrEmpty(maxLastUpgradeVersion)) || (maxVersion.CompareTo(firstUpgradableVersion) >= 0))
+            if ((string.IsNullOrEmpty(maxVersionDirectory)) || (maxVersion.CompareTo(firstUpgradableVersion) >= 0))
                 return string.Empty;
 
-            return maxLastUpgradeVersion + @"\user.config";
+            return maxVersionDirectory + @"\user.config";
         }
     }
 }

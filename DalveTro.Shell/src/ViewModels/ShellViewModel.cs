@@ -104,7 +104,7 @@ namespace DalveTro.Shell.ViewModels
                         _mainWindowHiddenToTray = false;
                         ShowMainWindow();
 
-                        InstrumentationService.LogAction(new UserActionEventData((UserAction.UnMinimizeApp)));
+                        InstrumentationService.LogAction(new UserActionEventData(UserAction.UnMinimizeApp));
                     }
                     else
                     {
@@ -159,12 +159,12 @@ namespace DalveTro.Shell.ViewModels
 
         private void ShowPairingScreen()
         {
-            if (!_viewService.ViewExists("SettingsRegion", "SettingsView"))
+            if (!_viewService.ViewExists(RegionNames.SettingsRegion, ViewNames.SettingsView))
             {
-                _viewService.ShowViewInRegion("SettingsRegion", "SettingsView", typeof(SettingsView));
+                _viewService.ShowViewInRegion(RegionNames.SettingsRegion, ViewNames.SettingsView, typeof(SettingsView));
             }
 
-            _viewService.ActivateView("SettingsViewTabsRegion", typeof(Modules.Views.Settings.PairDeviceSettingsView));
+            _viewService.ActivateView(RegionNames.SettingsViewTabsRegion, typeof(Modules.Views.Settings.PairDeviceSettingsView));
         }
 
         private void ShowMiniMode()
@@ -206,11 +206,11 @@ namespace DalveTro.Shell.ViewModels
         {
             // Clears every region before showing the first-run views so no view tied to the
             // removed account stays on screen.
-            _viewService.RemoveAllViewsFromRegion("NavRegion");
-            _viewService.RemoveAllViewsFromRegion("ContentRegion");
-            _viewService.RemoveAllViewsFromRegion("SettingsRegion");
-            _viewService.ShowViewInRegion("ContentRegion", "GetStartedView", typeof(GetStartedView));
-            _viewService.ShowViewInRegion("NavRegion", "FirstRunNavBarView", typeof(FirstRunNavBarView));
+            _viewService.RemoveAllViewsFromRegion(RegionNames.NavRegion);
+            _viewService.RemoveAllViewsFromRegion(RegionNames.ContentRegion);
+            _viewService.RemoveAllViewsFromRegion(RegionNames.SettingsRegion);
+            _viewService.ShowViewInRegion(RegionNames.ContentRegion, ViewNames.GetStartedView, typeof(GetStartedView));
+            _viewService.ShowViewInRegion(RegionNames.NavRegion, ViewNames.FirstRunNavBarView, typeof(FirstRunNavBarView));
         }
 
         private void ToggleHiddenConfigView_OnExecuted()
@@ -230,13 +230,13 @@ namespace DalveTro.Shell.ViewModels
             }
 
             //If view exists we will remove it, otherwise we will show it.
-            if (viewService.ViewExists("DebugConfigRegion", "DebugConfigView"))
+            if (viewService.ViewExists(RegionNames.DebugConfigRegion, ViewNames.DebugConfigView))
             {
-                viewService.RemoveViewFromRegion("DebugConfigRegion", "DebugConfigView");
+                viewService.RemoveViewFromRegion(RegionNames.DebugConfigRegion, ViewNames.DebugConfigView);
             }
             else
             {
-                viewService.ShowViewInRegion("DebugConfigRegion", "DebugConfigView",
+                viewService.ShowViewInRegion(RegionNames.DebugConfigRegion, ViewNames.DebugConfigView,
                                               typeof(DebugConfigView));
             }
         }
@@ -248,7 +248,7 @@ namespace DalveTro.Shell.ViewModels
             // shutdown.
             miniWindow?.Close();
 
-            InstrumentationService.LogAction(new UserActionEventData(UserAction.Quit, string.Empty, DalveTroContentType.Unknown, "CustomAction", true));
+            InstrumentationService.LogAction(new UserActionEventData(UserAction.Quit, string.Empty, DalveTroContentType.Unknown, ActionSource.CustomAction, true));
 
             Application.Current.Shutdown();
         }
