@@ -12,7 +12,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// Accounts and devices (J08-J13), through AccountManagerService, DeviceManagerService and DalveTroCloudApp.
+    /// Accounts and devices, through AccountManagerService, DeviceManagerService and DalveTroCloudApp.
     /// </summary>
     public class AccountTests : IDisposable
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// The map lookup of address clips (J22, J23) reads the maps service's answer through Xml.Get.
+    /// The map lookup of address clips reads the maps service's answer through Xml.Get.
     /// </summary>
     public class AddressLookupTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// The clip history, pins and usage logs of an account (J16, J20, J21, J32), through DalveTroCloudApp and
+    /// The clip history, pins and usage logs of an account, through DalveTroCloudApp and
     /// InstrumentationService, with clips posted by another device of the account.
     /// </summary>
     public class HistoryTests : IDisposable

@@ -8,7 +8,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// Ignored applications (J27): the stored list's wildcard paths decide whose clips are dropped.
+    /// Ignored applications: the stored list's wildcard paths decide whose clips are dropped.
     /// </summary>
     public class IgnoredApplicationsTests
     {

@@ -18,7 +18,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// Push notifications (J17): AzureNotificationService listens through the Service Bus stand-in to the cloud
+    /// Push notifications: AzureNotificationService listens through the Service Bus stand-in to the cloud
     /// stand-in's broker and turns each message into its event.
     /// </summary>
     public class NotificationTests : IDisposable

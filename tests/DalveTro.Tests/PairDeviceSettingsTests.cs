@@ -10,7 +10,7 @@ using Xunit;
 namespace DalveTro.Tests
 {
     /// <summary>
-    /// The pair-device settings page (J10, J11): it shows a code or a sent text message only when the service gave them.
+    /// The pair-device settings page: it shows a code or a sent text message only when the service gave them.
     /// </summary>
     public class PairDeviceSettingsTests : IDisposable
     {
