@@ -122,7 +122,7 @@ namespace DalveTroSetupUI
             // Constructing the Application sets Application.Current, so the check above it passes
             // and the shared styles get merged.
             Application.Current.Resources.MergedDictionaries.Add(
-               Application.LoadComponent( new Uri( "DalveTroSetupUi;component/Styles/ResourceDictionary.xaml", UriKind.Relative ) )
+               Application.LoadComponent( new Uri( "DalveTroSetupUI;component/Styles/ResourceDictionary.xaml", UriKind.Relative ) )
                as ResourceDictionary );
          }
       }
